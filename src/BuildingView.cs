@@ -1,0 +1,13 @@
+namespace Milelix.Rpg
+{
+    using UnityEngine;
+
+    /// <summary>
+    /// Holds the BuildingConfig this building shows.
+    /// </summary>
+    public class BuildingView : MonoBehaviour
+    {
+        public BuildingConfig Config;
+
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Milelix.Rpg
+{
+    /// <summary>
+    /// Greys the renderer by the sun intensity shown in the current zone.
+    /// </summary>
+    public class RendererColorByViewSun : MonoBehaviour
+    {
+        public Renderer Renderer;
+
+        void Update()
+        {
+            if (LightingController.I == null)
+                return;
+            var l = LightingController.I.CurrentViewSun;
+            // Renderer.material makes a per-renderer material instance on first access.
+            Renderer.material.color = new Color(l, l, l);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Milelix.Rpg
+{
+    public class UIShop : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+namespace Milelix.Rpg
+{
+    /// <summary>
+    /// Declares no members; instances carry no state or behaviour.
+    /// </summary>
+    public class UnitLocalNavigation
+    {
+    }
+}
