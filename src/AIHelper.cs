@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Logic;
+using static Milelix.Rpg.Logic;
 using UnityEngine;
 
 namespace Milelix.Rpg

@@ -1,4 +1,3 @@
-using Milelix.Simulation.Beings;
 
 namespace Milelix.Rpg
 {

@@ -1,5 +1,4 @@
-using Milelix.Simulation.Beings;
-using Logic;
+using Logic = Milelix.Rpg.Logic;
 using UnityEngine;
 
 namespace Milelix.Rpg
@@ -72,7 +71,7 @@ namespace Milelix.Rpg
                 return;
             }
 
-            var rotationDelta = UserInput.TakeTurnDelta();
+            var rotationDelta = Logic.UserInput.TakeTurnDelta();
 
             _lookRotation += rotationDelta;
             // Pitch is clamped to ±80° so the view never flips over the top or bottom.
@@ -101,7 +100,7 @@ namespace Milelix.Rpg
                 return new Vector3(0.3f, 0.3f, -0.5f);
             }
 
-            if (_unit.FightingState == UnitFightingStates.Non)
+            if (_unit.FightingState == UnitFightingStates.Idle)
             {
                 return new Vector3(0f, 0.3f, -1.5f);
             }

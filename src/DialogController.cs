@@ -1,4 +1,3 @@
-using Milelix.StringExtension;
 using System;
 using System.Collections;
 using System.Collections.Generic;

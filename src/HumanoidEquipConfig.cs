@@ -21,7 +21,7 @@ namespace Milelix.Rpg
         {
             // A unit in combat first returns to idle, so one use only leaves the fighting stance
             // and does not equip anything.
-            if (unit.FightingState != FightingStates.Idle)
+            if (unit.FightingState != UnitFightingStates.Idle)
             {
                 unit.InitRandomAction(unit.GetFightingToIdleAction());
                 return;

@@ -86,7 +86,7 @@ namespace Milelix.Rpg
         {
             // Day fraction 0..1; for example, with a day of 1200 and a time of 1500, 300/1200
             // gives 0.25.
-            var time = (Logic.GameState.World.CurrentTime % Climatic.DayDuration) / (float)Climatic.DayDuration;
+            var time = (float)((Logic.GameState.World.CurrentTime % Climatic.DayDuration) / (float)Climatic.DayDuration);
             CurrentGlobalSun = Climatic.SunLighting.Evaluate(time);
 
             // A day fraction of 0.25 gives 0 degrees and 0.5 gives 90, turning the sun a full

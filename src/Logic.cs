@@ -1,9 +1,4 @@
-using Milelix.Attitude;
-using Milelix.Perception;
-using Milelix.UI;
-using Milelix.Utils;
 using UnityEngine;
-using Milelix.Vision;
 
 
 namespace Milelix.Rpg
@@ -16,7 +11,7 @@ namespace Milelix.Rpg
     {
         private const string GameStateKey = "GameStateKey";
         
-        public static UI.UI UI { get; private set; }
+        public static UI UI { get; private set; }
         public static SoundtrackController Soundtrack { get; private set; }
         public static UserInput UserInput { get; private set; }
         public static WorldGameObject CurrentWorldGameObject { get; private set; }

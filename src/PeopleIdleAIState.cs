@@ -65,7 +65,7 @@ namespace Milelix.Rpg
                 if (_delay < 0)
                 {
                     _delay = RandomDelay;
-                    _targetPosition = AIHelper.RandomWalk(UnitController);
+                    _targetPosition = AIHelper.RandomWalk(UnitController, 5);
                 }
                 AIHelper.MoveToTargetPoint(UnitController, PathFinder, _targetPosition);
                 return;

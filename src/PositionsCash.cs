@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Logic;
+using Logic = Milelix.Rpg.Logic;
 using UnityEngine;
 
 namespace Milelix.Rpg
@@ -129,7 +129,7 @@ namespace Milelix.Rpg
                 return;
             }
 
-            if (model is UnitState unitState && GameState.World.PlayerUnit != unitState && unitState.Id == 1022)
+            if (model is UnitState unitState && Logic.GameState.World.PlayerUnit != unitState && unitState.Id == 1022)
             {
                 Debug.Log(string.Format("id:{0}; Sector X:{1}; Y:{2};", unitState.Id, GetX(model.Position), GetY(model.Position)));
             }

@@ -39,7 +39,7 @@ namespace Milelix.Rpg
             if (mode == SoundtrackMode.Zone && unitController.UnitState.UnitAIData.AttackList.Count > 0)
                 mode = SoundtrackMode.Warning;
 
-            if (mode == SoundtrackMode.Zone && unitController.UnitState.FightingState != FightingState.None)
+            if (mode == SoundtrackMode.Zone && unitController.UnitState.FightingState != UnitFightingStates.Idle)
                 mode = SoundtrackMode.Warning;
 
             var position = unitController.UnitState.Position;

@@ -96,7 +96,7 @@ namespace Milelix.Rpg
                 {
                     switch (_unitState.FightingState)
                     {
-                        case UnitFightingStates.Casual:
+                        case UnitFightingStates.Idle:
                         {
                             moveState = 0;
                             break;

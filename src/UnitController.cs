@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Logic;
+using Logic = Milelix.Rpg.Logic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = System.Random;
@@ -165,7 +165,7 @@ namespace Milelix.Rpg
 
 		private void MoveOnGroundGlobalUp(float deltaTime)
 		{
-			PhysicHelper.InterpolatePositionOnGround(_unitState, deltaTime, _unitState.UpAxis, _unitState.UnitAIData.AttackList.Keys);
+			Logic.PhysicHelper.InterpolatePositionOnGround(_unitState, deltaTime, _unitState.UpAxis, _unitState.UnitAIData.AttackList.Keys);
 			var balancePoint = _unitState.GetWaterBalancePoint();
 			// Walking into water switches to swimming once the balance point is submerged.
 			if (WaterConfig.I.CheckPointInWater(balancePoint, out _, out _))
@@ -176,7 +176,7 @@ namespace Milelix.Rpg
 
 		private void MoveOnGroundSurfaceNormalUp(float deltaTime)
 		{
-			var surfaceNormal = PhysicHelper.InterpolatePositionOnWall(_unitState, deltaTime, _unitState.UpAxis, _unitState.UnitAIData.AttackList.Keys);
+			var surfaceNormal = Logic.PhysicHelper.InterpolatePositionOnWall(_unitState, deltaTime, _unitState.UpAxis, _unitState.UnitAIData.AttackList.Keys);
 			// Wall-sticking units take the surface normal as their new up axis every tick.
 			_unitState.SetUpAxis(surfaceNormal);
 		}
@@ -196,9 +196,9 @@ namespace Milelix.Rpg
 			_additionalVelocity = newAdditionalVelocity;
 			var newPoint2 = newPoint + _unitState.GetWaterSurfaceOffset();
 			_unitState.SetUpAxis(Vector3.up);
-			_unitState.Position = PhysicHelper.UnitColliderInterpolate(_unitState, newPoint2, Vector3.up);
+			_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, newPoint2, Vector3.up);
 			// Reaching detectable ground ends swimming.
-			if (PhysicHelper.TryDetectGround(_unitState.Position, out _, Vector3.up, false))
+			if (Logic.PhysicHelper.TryDetectGround(_unitState.Position, out _, Vector3.up, false))
 			{
 				SetPhysicSurfaceType(PhysicSurfaceTypes.OnGround);
 			}
@@ -214,7 +214,7 @@ namespace Milelix.Rpg
 			UpdateVelocityUnderWater(deltaTime);
 			var moveStep = _unitState.Position + (_unitState.Velocity + _additionalVelocity) * deltaTime;
 			_unitState.SetUpAxis(Vector3.up);
-			_unitState.Position = PhysicHelper.UnitColliderInterpolate(_unitState, moveStep, Vector3.up);
+			_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, moveStep, Vector3.up);
 			var balancePoint = _unitState.GetWaterBalancePoint();
 			WaterConfig.I.CheckPointInWater(balancePoint, out var newPoint, out var newAdditionalVelocity);
 			_additionalVelocity = newAdditionalVelocity;
@@ -377,9 +377,9 @@ namespace Milelix.Rpg
 					// The item leaves the world only when it fits into the container; otherwise
 					// the result name is shown as a localized notification.
 					var result = _unitState.ContainerData.TryModify(item, 1);
-					if (result == ContainerModifyResult.Success)
+					if (result == ContainerModifyResult.Successfully)
 					{
-						GameState.World.Remove(target);
+						Logic.GameState.World.Remove(target);
 					}
 					else
 					{
@@ -527,7 +527,7 @@ namespace Milelix.Rpg
 				}
 
 				arrow.Position += moveStep;
-				arrow.VelocityVector = PhysicHelper.RecalculateArrowVelocity(arrow.VelocityVector, arrow.Config.RangeGravityCoefficient, deltaTime);
+				arrow.VelocityVector = Logic.PhysicHelper.RecalculateArrowVelocity(arrow.VelocityVector, arrow.Config.RangeGravityCoefficient, deltaTime);
 				// Range is measured from the shooter's current position, not from where the arrow
 				// was fired.
 				if (Vector3.Distance(arrow.Position, _unitState.Position) > arrow.Dist)
@@ -556,7 +556,7 @@ namespace Milelix.Rpg
 				}
 
 				// Only the player spends ammo; other units only need to have a current shell.
-				if (_unitState.UnitConfig.IsPlayer && _unitState.ContainerData.TryModify(shell, -1) != ContainerModifyResult.Success)
+				if (_unitState.UnitConfig.IsPlayer && _unitState.ContainerData.TryModify(shell, -1) != ContainerModifyResult.Successfully)
 				{
 					return;
 				}
@@ -581,8 +581,8 @@ namespace Milelix.Rpg
 			// Realigns the up axis with world up, for example after jumping off a wall.
 			var turnToLookPoint = Quaternion.FromToRotation(_unitState.UpAxis, Vector3.up);
 			_unitState.Rotation = turnToLookPoint * _unitState.Rotation;
-			_unitState.Velocity = PhysicHelper.RecalculateVelocityInFreeFalling(_unitState.Velocity, deltaTime);
-			var newPosition = PhysicHelper.CalculateNextPosition(_unitState, deltaTime);
+			_unitState.Velocity = Logic.PhysicHelper.RecalculateVelocityInFreeFalling(_unitState.Velocity, deltaTime);
+			var newPosition = Logic.PhysicHelper.CalculateNextPosition(_unitState, deltaTime);
 			var balancePoint = newPosition - _unitState.GetWaterSurfaceOffset();
 			if (WaterConfig.I.CheckPointInWater(balancePoint, out _, out _))
 			{
@@ -591,15 +591,15 @@ namespace Milelix.Rpg
 			}
 
 			// Landing is only checked while falling, so a rising jump never snaps to the ground.
-			if (_unitState.Velocity.y < 0 && PhysicHelper.TryDetectGround(newPosition, out var hitResult, _unitState.UpAxis))
+			if (_unitState.Velocity.y < 0 && Logic.PhysicHelper.TryDetectGround(newPosition, out var hitResult, _unitState.UpAxis))
 			{
-				_unitState.Position = PhysicHelper.UnitColliderInterpolate(_unitState, hitResult, _unitState.UpAxis);
+				_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, hitResult, _unitState.UpAxis);
 				SetPhysicSurfaceType(PhysicSurfaceTypes.OnGround);
 				_unitState.InitRandomAction(UnitActionTypes.Landing, true);
 			}
 			else
 			{
-				_unitState.Position = PhysicHelper.UnitColliderInterpolate(_unitState, newPosition, _unitState.UpAxis);
+				_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, newPosition, _unitState.UpAxis);
 			}
 		}
 
@@ -684,7 +684,7 @@ namespace Milelix.Rpg
 			}
 		}
 
-		private WorldState WorldStateInst => GameState.World;
+		private WorldState WorldStateInst => Logic.GameState.World;
 
 		/// <summary>
 		/// The player unit uses its own, separate refresh interval.
@@ -702,7 +702,7 @@ namespace Milelix.Rpg
 			// returned.
 			_nextVisibleListUpdateTime = WorldStateInst.CurrentTime + VisionUpdateInterval;
 			_visibleList.Clear();
-			foreach (var visibleState in VisionHelper.GetVisibleObjectsOrderByDist(_unitState))
+			foreach (var visibleState in Logic.VisionHelper.GetVisibleObjectsOrderByDist(_unitState))
 			{
 				_visibleList.Add(visibleState);
 			}
@@ -717,7 +717,7 @@ namespace Milelix.Rpg
 
 			_nextVisibleUnitsUpdateTime = WorldStateInst.CurrentTime + VisionUpdateInterval;
 			_visibleUnits.Clear();
-			foreach (var visibleState in VisionHelper.GetVisibleUnitsOrderByDist(_unitState))
+			foreach (var visibleState in Logic.VisionHelper.GetVisibleUnitsOrderByDist(_unitState))
 			{
 				_visibleUnits.Add(visibleState);
 			}

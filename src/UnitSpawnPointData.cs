@@ -24,7 +24,7 @@ namespace Milelix.Rpg
             }
             foreach (var equipConfig in Equipments)
             {
-                if (unitState.ContainerData.TryModify(equipConfig) == InventoryModifyResult.Success)
+                if (unitState.ContainerData.TryModify(equipConfig, 1) == ContainerModifyResult.Successfully)
                 {
                     unitState.TryEquip(equipConfig, true);
                 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Logic;
+using Logic = Milelix.Rpg.Logic;
 using Newtonsoft.Json;
 
 namespace Milelix.Rpg
@@ -238,7 +238,7 @@ namespace Milelix.Rpg
             {
                 foreach (var data in EquipDamageData)
                 {
-                    var equipConfig = Logic.ConfigRoster.I.TryGet<HumanoidEquipConfig>(data.ConfigId);
+                    var equipConfig = ConfigRoster.I.TryGet<HumanoidEquipConfig>(data.ConfigId);
                     if (equipConfig == null) continue;
                     if (!_equipmentDamages.ContainsKey(equipConfig)) _equipmentDamages.Add(equipConfig, data.Damage);
                 }
@@ -248,7 +248,7 @@ namespace Milelix.Rpg
             {
                 foreach (var id in EquipmentData)
                 {
-                    var equipConfig = Logic.ConfigRoster.I.TryGet<HumanoidEquipConfig>(id);
+                    var equipConfig = ConfigRoster.I.TryGet<HumanoidEquipConfig>(id);
                     if (equipConfig != null && ContainerData.GetCount(equipConfig) > 0)
                         _equipment.Add(equipConfig);
                 }
@@ -617,7 +617,7 @@ namespace Milelix.Rpg
 
         protected override void OnPositionUpdated()
         {
-            WorldController.UnitPositionsCash?.OnPositionUpdated(this);
+            Logic.WorldController.UnitPositionsCash?.OnPositionUpdated(this);
         }
     }
     [Serializable]

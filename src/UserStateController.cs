@@ -1,4 +1,4 @@
-using Logic;
+using Logic = Milelix.Rpg.Logic;
 using UnityEngine;
 
 namespace Milelix.Rpg
@@ -14,8 +14,8 @@ namespace Milelix.Rpg
         private void UpdateUserState()
         {
             // Local wall-clock time, not world simulation time.
-            GameState.Now = System.DateTime.Now;
-            GameState.Town.Update();
+            Logic.GameState.Now = System.DateTime.Now;
+            Logic.GameState.Town.Update();
             
             Logic.SaveUserState();
         }
