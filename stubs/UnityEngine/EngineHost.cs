@@ -28,47 +28,79 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds (unscaled).</summary>
         public static void Step(float deltaTime)
         {
+            Run(() => Frame(deltaTime));
+        }
+
+        private static void Frame(float deltaTime)
+        {
+            FrameCount++;
+            Input.BeginFrame();
+            Time.Advance(deltaTime);
+            RunPendingStarts();
+            while (Time.BeginFixedStep())
+            {
+                try
+                {
+                    foreach (MonoBehaviour behaviour in _behaviours.ToArray())
+                    {
+                        RunMessage(behaviour, behaviour.Message.FixedUpdate);
+                    }
+                    Coroutine.ResumeAll(Coroutine.WaitKind.FixedUpdate);
+                }
+                finally
+                {
+                    Time.InFixedStep = false;
+                }
+            }
+            RunPendingStarts();
+            foreach (MonoBehaviour behaviour in _behaviours.ToArray())
+            {
+                RunMessage(behaviour, behaviour.Message.Update);
+            }
+            Coroutine.ResumeAll(Coroutine.WaitKind.NextFrame);
+            RunInvokes();
+            Coroutine.ResumeAll(Coroutine.WaitKind.Realtime);
+            _context.RunPending();
+            Coroutine.ResumeAll(Coroutine.WaitKind.EndOfFrame);
+            RunDestroys();
+            Input.EndFrame();
+        }
+
+        /// <summary>Runs host input (a click) inside the loop, so that what it awaits goes on in the loop.</summary>
+        public static void Run(Action action)
+        {
             SynchronizationContext previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(_context);
             _context.LoopThread = Environment.CurrentManagedThreadId;
             try
             {
-                FrameCount++;
-                Input.BeginFrame();
-                Time.Advance(deltaTime);
-                RunPendingStarts();
-                while (Time.BeginFixedStep())
-                {
-                    try
-                    {
-                        foreach (MonoBehaviour behaviour in _behaviours.ToArray())
-                        {
-                            RunMessage(behaviour, behaviour.Message.FixedUpdate);
-                        }
-                        Coroutine.ResumeAll(Coroutine.WaitKind.FixedUpdate);
-                    }
-                    finally
-                    {
-                        Time.InFixedStep = false;
-                    }
-                }
-                RunPendingStarts();
-                foreach (MonoBehaviour behaviour in _behaviours.ToArray())
-                {
-                    RunMessage(behaviour, behaviour.Message.Update);
-                }
-                Coroutine.ResumeAll(Coroutine.WaitKind.NextFrame);
-                RunInvokes();
-                Coroutine.ResumeAll(Coroutine.WaitKind.Realtime);
-                _context.RunPending();
-                Coroutine.ResumeAll(Coroutine.WaitKind.EndOfFrame);
-                RunDestroys();
-                Input.EndFrame();
+                action();
             }
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
+        }
+
+        /// <summary>Unloads the scene, as loading another scene does: every GameObject goes, with its timers and continuations.</summary>
+        public static void UnloadScene()
+        {
+            foreach (List<Component> list in _componentsByType.Values)
+            {
+                foreach (Component component in list.ToArray())
+                {
+                    if (!component._destroyed && component.gameObject is not null)
+                    {
+                        component.gameObject.DestroyNow();
+                    }
+                }
+            }
+            _invokes.Clear();
+            _destroys.Clear();
+            PendingStart.Clear();
+            _context.Clear();
+            _dirty = true;
+            RunDestroys();
         }
 
         internal static void Register(Component component)
@@ -272,6 +304,11 @@ namespace UnityEngine
             }
 
             public override SynchronizationContext CreateCopy() => this;
+
+            internal void Clear()
+            {
+                _queue.Clear();
+            }
 
             /// <summary>Runs what was posted before this call; what these post runs in the next frame.</summary>
             internal void RunPending()
