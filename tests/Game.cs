@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Milelix.Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Milelix.Tests
+{
+    /// <summary>
+    /// Drives the game as a user does: the host's boot scene and player loop, fed typed commands.
+    /// The engine stand-in is one static scene, so tests run one at a time and each starts afresh.
+    /// </summary>
+    public static class Game
+    {
+        /// <summary>Unloads what ran before and starts the game on a save folder (a new empty one by default).</summary>
+        public static string Start(string data = null)
+        {
+            EngineHost.UnloadScene();
+            data ??= Path.Combine(Path.GetTempPath(), "milelix-tests", Guid.NewGuid().ToString("N"));
+            Program.Start(data);
+            return data;
+        }
+
+        /// <summary>Runs typed commands and returns what they printed.</summary>
+        public static string Do(params string[] commands)
+        {
+            var previous = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                foreach (var command in commands)
+                {
+                    Program.Execute(command);
+                }
+            }
+            finally
+            {
+                Console.SetOut(previous);
+            }
+            return output.ToString();
+        }
+
+        /// <summary>What `show` prints: the active UI with its texts.</summary>
+        public static string Screen() => Do("show");
+    }
+}
