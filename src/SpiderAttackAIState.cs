@@ -13,7 +13,7 @@ namespace Milelix.Rpg
             
             if (UnitController.UnitState.UnitAIData.AttackList.Count == 0)
             {
-                UnitController.AIState = AIStateRoster.Get(AIStates.RatAIIdleRandomWalk, UnitController);
+                UnitController.AIState = AIStateRoster.Get(AIStates.SpiderAIIdleRandomWalk, UnitController);
                 return;
             }
             UnitController.UnitState.FightingState = UnitFightingStates.Melee;
