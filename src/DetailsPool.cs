@@ -24,8 +24,8 @@ namespace Milelix.Rpg
             {
                 var inst = Pool[prefab][0];
                 Pool[prefab].RemoveAt(0);
-                // Pooled instances are handed out inactive; the caller must activate them.
-                inst.gameObject.SetActive(false);
+                // Pooled instances are kept inactive and handed out active again.
+                inst.gameObject.SetActive(true);
                 return inst;
             }
         }
