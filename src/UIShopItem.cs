@@ -58,7 +58,7 @@ namespace Milelix.Rpg
             {
                 Logic.UI.CardPool.Return(cardInstance);
             }
-
+            _cards.Clear();
         }
     }
 }
