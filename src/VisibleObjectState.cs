@@ -96,6 +96,7 @@ namespace Milelix.Rpg
 			VisibleObjectConfig = ConfigRoster.I.TryGet<VisibleObjectConfig>(ConfigId);
 			Rotation = Quaternion.Euler(RotData.Get());
 			_position = PosData.Get();
+			Velocity = VelData.Get();
 		}
 
 		public virtual UnitActionTypes GetPossibleAction(UnitState unit)
