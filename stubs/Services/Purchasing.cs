@@ -187,9 +187,12 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         private static readonly HashSet<string> _paidForTest = new HashSet<string>();
+        // Bought non-consumables and subscriptions, which the store account keeps.
+        private static readonly HashSet<string> _owned = new HashSet<string>();
 
         /// <summary>
-        /// Hands the listener, at once, a controller holding the builder's products, none with a receipt.
+        /// Hands the listener, at once, a controller holding the builder's products; as in Unity, a
+        /// non-consumable or subscription bought before has its receipt from the start.
         /// </summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
@@ -209,6 +212,16 @@ namespace UnityEngine.Purchasing
             }
         }
 
+        /// <summary>Test hook: forgets what tests marked paid and bought, as a new store account.</summary>
+        public static void ClearPaidForTest()
+        {
+            lock (_paidForTest)
+            {
+                _paidForTest.Clear();
+                _owned.Clear();
+            }
+        }
+
         internal static bool IsPaid(string productId)
         {
             lock (_paidForTest)
@@ -225,7 +238,10 @@ namespace UnityEngine.Purchasing
             public StoreController(IStoreListener listener, List<ProductDefinition> definitions)
             {
                 _listener = listener;
-                products = new ProductCollection(definitions.ConvertAll(d => new Product(d)));
+                lock (_paidForTest)
+                {
+                    products = new ProductCollection(definitions.ConvertAll(d => new Product(d) { hasReceipt = _owned.Contains(d.id) }));
+                }
             }
 
             public ProductCollection products { get; }
@@ -243,6 +259,13 @@ namespace UnityEngine.Purchasing
                 }
 
                 product.hasReceipt = true;
+                if (product.definition.type != ProductType.Consumable)
+                {
+                    lock (_paidForTest)
+                    {
+                        _owned.Add(product.definition.id);
+                    }
+                }
                 _pending.Add(product);
                 if (_listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete)
                 {

@@ -243,15 +243,9 @@ namespace UnityEngine
             }
             _beingDestroyed = true;
             RefreshTree();
+            // OnDestroy runs parent first; what it takes out of the tree (a pool taking its items back) is not destroyed.
             var tree = new List<GameObject>();
-            CollectTree(tree);
-            foreach (GameObject go in tree)
-            {
-                foreach (Component component in go._components.ToArray())
-                {
-                    (component as MonoBehaviour)?.SendDestroy();
-                }
-            }
+            SendDestroyTree(tree);
             _transform.DetachFromParent();
             foreach (GameObject go in tree)
             {
@@ -280,12 +274,16 @@ namespace UnityEngine
             EngineHost.MarkDirty();
         }
 
-        private void CollectTree(List<GameObject> tree)
+        private void SendDestroyTree(List<GameObject> tree)
         {
             tree.Add(this);
-            foreach (Transform child in _transform.Children)
+            foreach (Component component in _components.ToArray())
             {
-                child.gameObject.CollectTree(tree);
+                (component as MonoBehaviour)?.SendDestroy();
+            }
+            foreach (Transform child in _transform.Children.ToArray())
+            {
+                child.gameObject.SendDestroyTree(tree);
             }
         }
     }
