@@ -36,6 +36,7 @@ namespace Milelix.Host
             var apple = Item<FoodConfig>("Apple", 2, 2, 0.2f, itemView);
             apple.Modifiers = new[] { new UnitSpecificParameterModifier { Type = SpecificParameters.CurrentHealth, AdditionalValue = 10 } };
             var arrow = Weapon("Arrow", 5, EquipType.Shells, 1, 0.05f, itemView);
+            arrow.RangeBonusDetectHit = 0.2f;
             var sword = Weapon("Sword", 3, EquipType.OneHand, 50, 3, itemView, Mod(DependedParameters.MeleeAttackCutting, 10));
             sword.BlockChance = 0.5f;
             sword.BlockAngle = 60;
@@ -43,6 +44,8 @@ namespace Milelix.Host
             var bow = Weapon("Bow", 4, EquipType.Bow, 40, 1, itemView, Mod(DependedParameters.RangeAttackStabbing, 8), Mod(DependedParameters.RangeAttackDist, 40));
             bow.CompatibleShells = new HumanoidEquipConfig[] { arrow };
             var shirt = Item<ClothEquipConfig>("Shirt", 6, 10, 1, itemView);
+            // The spider's own shell, spat from afar as its power attack.
+            var web = Weapon("Web", 7, EquipType.Shells, 0, 0, itemView);
             shirt.Modifiers = new[] { Mod(DependedParameters.ProtectionCutting, 2) };
 
             // Buildings
@@ -107,20 +110,27 @@ namespace Milelix.Host
                 Mod(DependedParameters.MaxHealth, 60), Mod(DependedParameters.MeleeAttackCutting, 3), Mod(DependedParameters.MeleeAttackDist, 1.5f),
                 Mod(DependedParameters.KickAttackStopping, 3), Mod(DependedParameters.VisionLightDist, 30), Mod(DependedParameters.VisionDarkDist, 10));
             bandit.MaxInventoryWeight = 30;
+            // A human's reach is checked from its own radius, so a swing at the edge of reach still meets the body.
+            player.VisibleRadius = villager.VisibleRadius = bandit.VisibleRadius = 0.3f;
             var rat = Unit("Rat", 33, AIStates.RatAIIdleRandomWalk, beasts, beastActions, beastView,
                 new[] { new HitCollider { Position = new Vector3(0, 0.2f, 0), HalfSize = 0.3f } },
-                Mod(DependedParameters.MaxHealth, 20), Mod(DependedParameters.MeleeAttackCutting, 3), Mod(DependedParameters.VisionLightDist, 15),
+                Mod(DependedParameters.MaxHealth, 20), Mod(DependedParameters.MeleeAttackCutting, 3), Mod(DependedParameters.MeleeAttackDist, 1), Mod(DependedParameters.VisionLightDist, 15),
                 Mod(DependedParameters.VisionDarkDist, 10));
             rat.VisibleRadius = 0.3f;
             rat.FocusPoint = new Vector3(0, 0.3f, 0);
+            // Beasts strike from their own height, not a human's.
+            rat.AttackYOffset = 0.3f;
             rat.MainMovementSpeed = 4;
             rat.OnDeathInventory = new[] { Stack(goldCoin, 5) };
             var spider = Unit("Spider", 34, AIStates.SpiderAIIdleRandomWalk, beasts, beastActions, beastView,
                 new[] { new HitCollider { Position = new Vector3(0, 0.3f, 0), HalfSize = 0.4f } },
                 Mod(DependedParameters.MaxHealth, 30), Mod(DependedParameters.MeleeAttackCutting, 5), Mod(DependedParameters.MeleeAttackPoison, 2),
-                Mod(DependedParameters.MeleeAttackDist, 1.2f), Mod(DependedParameters.VisionLightDist, 20), Mod(DependedParameters.VisionDarkDist, 10));
+                Mod(DependedParameters.MeleeAttackDist, 1.2f), Mod(DependedParameters.VisionLightDist, 20), Mod(DependedParameters.VisionDarkDist, 10),
+                Mod(DependedParameters.RangeAttackPoison, 4), Mod(DependedParameters.RangeAttackDist, 15));
             spider.CanStickingToWalls = true;
+            spider.PermanentRangeShell = web;
             spider.FocusPoint = new Vector3(0, 0.4f, 0);
+            spider.AttackYOffset = 0.5f;
 
             // Regions: the level 1 RatNest shares its id with level 0, as SpawnConfig.Get expects
             var none = new HumanoidEquipConfig[0];
@@ -183,7 +193,8 @@ namespace Milelix.Host
             simulation.ActionsTurnYMultipliers.Default = 1;
             simulation.ActionsTurnYMultipliers.Multipliers = new List<ActionMultiplierData>();
             var climatic = Asset<ClimaticConfig>("ClimaticConfig");
-            climatic.SunLighting = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+            // Night (no sun) over the first and last tenth of the day, so night music and lamps have their time.
+            climatic.SunLighting = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 0), new Keyframe(0.5f, 1), new Keyframe(0.9f, 0), new Keyframe(1, 0));
             climatic.DayDuration = 1800;
             var worldConfig = Config<WorldConfig>("World", 50);
             worldConfig.WorldGameObject = BuildWorld(spawn, climatic);
@@ -205,7 +216,7 @@ namespace Milelix.Host
             configs.GoldCoin = goldCoin;
             configs.AllGameConfigs = new EntityConfig[]
             {
-                goldCoin, apple, sword, bow, arrow, shirt, warehouse, marketplace, farm, leadToWell, well, greeting, stranger,
+                goldCoin, apple, sword, bow, arrow, shirt, web, warehouse, marketplace, farm, leadToWell, well, greeting, stranger,
                 player, villager, bandit, rat, spider, village, ratNest, camp, worldConfig, town
             };
 
@@ -401,7 +412,7 @@ namespace Milelix.Host
             var actions = Asset<UnitActionsConfig>("BeastActions");
             actions.Actions = new[]
             {
-                Action(Act.Punch, 0.6f, 0.3f),
+                Action(Act.Punch, 0.6f, 0.3f), Action(Act.SimpleAttackBow, 0.6f, 0.3f),
                 Action(Act.DodgeLeft, 0.4f, 0.1f, Move(0.4f, -1.5f, 0, 0)), Action(Act.DodgeRight, 0.4f, 0.1f, Move(0.4f, 1.5f, 0, 0)),
                 Action(Act.Jump, 0.3f, 0.05f), Action(Act.Landing, 0.2f, 0.1f), Action(Act.LandingHard, 0.4f, 0.1f),
                 Action(Act.Climb, 0.8f, 0.75f, Move(0.4f, 0, 1.2f, 0.3f), Move(0.8f, 0, 1.2f, 1)),
@@ -532,6 +543,9 @@ namespace Milelix.Host
             var camera = Child(root, "TownCamera", new Vector3(0, 8, -10));
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            // Scenery by quality level: one object per level, only the current one shown.
+            var detail = Child(root, "Detail").AddComponent<SwitchGameObjectByQuality>();
+            detail.GameObjects = new[] { Child(detail.gameObject, "LowDetail"), Child(detail.gameObject, "MediumDetail"), Child(detail.gameObject, "HighDetail") };
             return town;
         }
 
@@ -539,11 +553,12 @@ namespace Milelix.Host
         {
             var rig = Prefab("CameraRig");
             var controller = rig.AddComponent<CameraController>();
-            var cameraObject = Child(rig, "MainCamera");
-            cameraObject.tag = "MainCamera";
-            controller.Camera = cameraObject.AddComponent<Camera>();
-            cameraObject.AddComponent<CameraEffects>().Camera = controller.Camera;
-            controller.CameraWaterPostProcess = cameraObject.AddComponent<CameraWaterPostProcess>();
+            // The camera sits on the rig itself: CameraController poses its own transform and
+            // CameraDialogController the Camera's, which must be one transform.
+            rig.tag = "MainCamera";
+            controller.Camera = rig.AddComponent<Camera>();
+            rig.AddComponent<CameraEffects>().Camera = controller.Camera;
+            controller.CameraWaterPostProcess = rig.AddComponent<CameraWaterPostProcess>();
             controller.CameraWaterPostProcess.enabled = false;
             rig.AddComponent<CameraDialogController>().CameraController = controller;
             return controller;
