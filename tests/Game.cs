@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Milelix.Rpg;
 using Milelix.Host;
 using UnityEngine;
 using Xunit;
@@ -18,6 +20,10 @@ namespace Milelix.Tests
         public static string Start(string data = null)
         {
             EngineHost.UnloadScene();
+            UnityEngine.Random.InitState(1);
+            // The hub's WorldController outlives a scene; as in a new process, its respawn checks start afresh.
+            typeof(WorldController).GetField("_nextCheckRespawnTime", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(Logic.WorldController, 0d);
             data ??= Path.Combine(Path.GetTempPath(), "milelix-tests", Guid.NewGuid().ToString("N"));
             Program.Start(data);
             return data;
