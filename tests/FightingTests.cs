@@ -4,14 +4,13 @@ using System.Linq;
 using Milelix.Rpg;
 using UnityEngine;
 using Xunit;
+using static Milelix.Tests.Game;
 
 namespace Milelix.Tests
 {
     /// <summary>Fighting, NPC behaviour and dialogs, played through the host as a user plays them.</summary>
     public class FightingTests
     {
-        private static UnitState Player => Logic.GameState.World.PlayerUnit;
-        private static UnitState Unit(string name) => Logic.GameState.World.AllUnits.First(u => u.UnitConfig.name == name);
         private static float Hp(UnitState unit) => unit.GetParameter(SpecificParameters.CurrentHealth);
         private static int Count(UnitState unit, int itemId) => unit.ContainerData.GetCount(ConfigRoster.I.TryGet<InventoryItemConfig>(itemId));
 

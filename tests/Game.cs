@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Milelix.Rpg;
 using Milelix.Host;
@@ -51,5 +52,21 @@ namespace Milelix.Tests
 
         /// <summary>What `show` prints: the active UI with its texts.</summary>
         public static string Screen() => Do("show");
+
+        /// <summary>Starts the game and its world, past the Villager's auto-start dialog.</summary>
+        public static string EnterWorld(string data = null)
+        {
+            data = Start(data);
+            Do("click StartGame", "run 8");
+            for (var i = 0; i < 10 && Logic.WorldController.DialogController.InProcess; i++)
+            {
+                Do("click Answer", "run 1");
+            }
+            return data;
+        }
+
+        public static UnitState Player => Logic.GameState.World.PlayerUnit;
+
+        public static UnitState Unit(string name) => Logic.GameState.World.AllUnits.First(x => x.UnitConfig.name == name);
     }
 }

@@ -2,13 +2,13 @@ using System.Linq;
 using Milelix.Rpg;
 using UnityEngine;
 using Xunit;
+using static Milelix.Tests.Game;
 
 namespace Milelix.Tests
 {
     /// <summary>The rules the presentation jobs rest on.</summary>
     public class PresentationRulesTests
     {
-        private static UnitState Player => Logic.GameState.World.PlayerUnit;
 
         private static LightingArea Area(LightingAreaTypes type, Vector3 position, Vector3 scale, float yaw = 0)
         {
@@ -23,7 +23,7 @@ namespace Milelix.Tests
         [Fact]
         public void LightingAreasContainTheirTurnedBoxAndTypesDecideTheLight()
         {
-            PresentationTests.Enter();
+            EnterWorld();
             // A 4 m box turned 45°: corners reach further along the axes, sides less far along the diagonals; faces are outside.
             var turned = Area(LightingAreaTypes.OpenLightArea, new Vector3(10, 0, 0), Vector3.one * 4, 45);
             Assert.True(turned.Contain(new Vector3(12.5f, 0, 0)));
@@ -100,7 +100,7 @@ namespace Milelix.Tests
         [Fact]
         public void WaterWavesWithinItsAmplitudeAndRiversFlowDownhill()
         {
-            PresentationTests.Enter();
+            EnterWorld();
             var water = WaterConfig.I;
             var surface = water.GetSeeSurfacePoint(new Vector3(-100, 0, 7));
             Assert.InRange(surface.y, -2, -1.5f);
@@ -158,7 +158,7 @@ namespace Milelix.Tests
         [Fact]
         public void GrassShiftsOnlyTheZonesThatComeIntoView()
         {
-            PresentationTests.Enter();
+            EnterWorld();
             var system = Logic.WorldRoot.Find("Environment/Grass").GetComponent<ParticleSystem>();
             var before = new ParticleSystem.Particle[900];
             system.GetParticles(before);

@@ -3,32 +3,19 @@ using DZTimeScale;
 using Milelix.Rpg;
 using UnityEngine;
 using Xunit;
+using static Milelix.Tests.Game;
 
 namespace Milelix.Tests
 {
     /// <summary>Presentation jobs (light, music, camera, views, environment, time scale), played through the host.</summary>
     public class PresentationTests
     {
-        private static UnitState Player => Logic.GameState.World.PlayerUnit;
 
         private static LightingController Lighting => LightingController.I;
 
         private static Transform Env(string path) => Logic.WorldRoot.Find("Environment/" + path);
 
         private static string Clip => Logic.Soundtrack.GetComponent<AudioSource>().clip.name;
-
-        private static UnitState Unit(string name) => Logic.GameState.World.AllUnits.First(x => x.UnitConfig.name == name);
-
-        // A new world, past the villager's auto-start dialog.
-        internal static void Enter()
-        {
-            Game.Start();
-            Game.Do("click StartGame", "run 8");
-            for (var i = 0; i < 10 && Logic.WorldController.DialogController.InProcess; i++)
-            {
-                Game.Do("click Answer", "run 1");
-            }
-        }
 
         // Night comes 25 minutes after the start, through the debug menu's clock.
         private static void ToNight() => Game.Do("click DebugToggle", "click Time", "click Add +15 min", "click Add +10 min", "run 3");
@@ -38,7 +25,7 @@ namespace Milelix.Tests
         [Fact]
         public void DayAndNightLightTheWorldAndTheHouseStaysDark()
         {
-            Enter();
+            EnterWorld();
             var day = (float)(Logic.GameState.World.CurrentTime % 1800 / 1800);
             var sun = Lighting.Sun.intensity;
             Assert.Equal(Logic.CurrentWorldGameObject.ClimaticConfig.SunLighting.Evaluate(day), sun, 2);
@@ -85,7 +72,7 @@ namespace Milelix.Tests
             Game.Start();
             Game.Do("run 1");
             Assert.Equal("MenuTheme", Clip);
-            Enter();
+            EnterWorld();
             Assert.Equal("VillageDay", Clip);
             Player.Position = new Vector3(-38, 0, 0);
             Game.Do("run 3");
@@ -155,7 +142,7 @@ namespace Milelix.Tests
         [Fact]
         public void ViewsShowWhatIsSeenWithAnimationGearHitsAndArrows()
         {
-            Enter();
+            EnterWorld();
             string Views() => string.Join(",", Logic.WorldRoot.GetComponentsInChildren<ObjectView>().Select(x => x.VisibleObjectState.VisibleObjectConfig.name).OrderBy(x => x));
             Assert.Equal("Apple,Player,Sword,Villager", Views());
             var view = WorldViewer.I.TryGetView(Player);
@@ -194,7 +181,7 @@ namespace Milelix.Tests
         [Fact]
         public void EnvironmentGrowsAroundTheCameraAndMoves()
         {
-            Enter();
+            EnterWorld();
             var grass = new ParticleSystem.Particle[900];
             Assert.Equal(900, Env("Grass").GetComponent<ParticleSystem>().GetParticles(grass));
             Assert.All(grass, x => Assert.True(x.position.y == 0.5f && x.position.x > -23 && x.position.x < 41));
@@ -228,7 +215,7 @@ namespace Milelix.Tests
         [Fact]
         public void TimeScaleIsTheSmallestLimit()
         {
-            Enter();
+            EnterWorld();
             var fixedStep = Time.fixedDeltaTime;
             var slow = new TimeScaleLimit(0.5f);
             var fast = new TimeScaleLimit(3);

@@ -3,6 +3,7 @@ using System.Linq;
 using Milelix.Rpg;
 using UnityEngine;
 using Xunit;
+using static Milelix.Tests.Game;
 
 namespace Milelix.Tests
 {
@@ -16,19 +17,6 @@ namespace Milelix.Tests
 
         private static WorldState World => Logic.GameState.World;
 
-        private static UnitState Player => World.PlayerUnit;
-
-        // A running world, past the villager's auto-start dialog.
-        private static void Enter()
-        {
-            Game.Start();
-            Game.Do("click StartGame", "run 8");
-            for (var i = 0; i < 10 && Logic.WorldController.DialogController.InProcess; i++)
-            {
-                Game.Do("click Answer", "run 1");
-            }
-        }
-
         private static RegionRespawn Region(int id, int level)
         {
             var region = ScriptableObject.CreateInstance<RegionRespawn>();
@@ -40,7 +28,7 @@ namespace Milelix.Tests
         [Fact]
         public void RespawnNeedsDeadUnitsTheIntervalAndThePlayerOutsideAndRaisesTheLevel()
         {
-            Enter();
+            EnterWorld();
             var spawn = Logic.CurrentWorldGameObject.SpawnConfig;
             var nest = spawn.Get(41, 0);
             Assert.False(World.CheckNeedRespawn(Region(99, 0), out _));
@@ -197,7 +185,7 @@ namespace Milelix.Tests
         [Fact]
         public void WorldUIModesShowTheirScreensAndDialogAndDeathOverride()
         {
-            Enter();
+            EnterWorld();
             var ui = WorldUIController.I;
             var screens = Logic.UI.UIScreenManager.ScreenContainer;
             Assert.True(Logic.UserInput.GameControllerEnable);

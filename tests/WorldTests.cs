@@ -3,29 +3,17 @@ using Milelix.Rpg;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Milelix.Tests.Game;
 
 namespace Milelix.Tests
 {
     /// <summary>The world's jobs, played through the host as a user plays them.</summary>
     public class WorldTests
     {
-        private static UnitState Player => Logic.GameState.World.PlayerUnit;
 
         private static WorldUIModes Mode => WorldUIController.I.CurrentMode;
 
         // A new world, past the villager's auto-start dialog.
-        private static string Enter(string data = null)
-        {
-            data = Game.Start(data);
-            Game.Do("click StartGame", "run 8");
-            for (var i = 0; i < 10 && Logic.WorldController.DialogController.InProcess; i++)
-            {
-                Game.Do("click Answer", "run 1");
-            }
-            return data;
-        }
-
-        private static UnitState Unit(string name) => Logic.GameState.World.AllUnits.First(x => x.UnitConfig.name == name);
 
         private static int Count(string item) => Player.ContainerData.GetInventory().Where(x => x.ItemConfig.name == item).Sum(x => x.Count);
 
@@ -48,7 +36,7 @@ namespace Milelix.Tests
             Assert.True(Lying("Sword") && Lying("Apple"));
             Assert.True(Vector3.Distance(CameraController.I.transform.position, Player.GetFocusPoint()) < 3);
 
-            var data = Enter();
+            var data = EnterWorld();
             var time = Logic.GameState.World.CurrentTime;
             Player.Position = new Vector3(2, 0, 1);
             Game.Do("run 0.5", "key E", "run 1", "axis Vertical 1", "run 1", "axis Vertical 0", "run 1");
@@ -71,7 +59,7 @@ namespace Milelix.Tests
         [Fact]
         public void NearUnitsActAndARegionRespawnsAtItsNextLevel()
         {
-            Enter();
+            EnterWorld();
             var bandit = Unit("Bandit");
             // Spawned units start in the air and land when first simulated: the far bandit waits.
             Assert.Equal(PhysicSurfaceTypes.InAir, bandit.PhysicSurfaceType);
@@ -94,7 +82,7 @@ namespace Milelix.Tests
         [Fact]
         public void MovingWalksTurnsJumpsClimbsSwimsAndDives()
         {
-            Enter();
+            EnterWorld();
             Game.Do("axis Vertical 1", "run 2");
             Assert.Equal(5, Player.Velocity.magnitude, 1);
             Game.Do("axis Vertical 0", "run 1");
@@ -158,7 +146,7 @@ namespace Milelix.Tests
         [Fact]
         public void UsePicksUpLootsAndTradesWithTheWarehouse()
         {
-            Enter();
+            EnterWorld();
             var sword = ConfigRoster.I.TryGet<InventoryItemConfig>(3);
             Player.ContainerData.TryModify(sword, 15, true);
             Player.Position = new Vector3(2, 0, 1);
@@ -196,7 +184,7 @@ namespace Milelix.Tests
         [Fact]
         public void InventoryShowsCardsAndUsesItems()
         {
-            Enter();
+            EnterWorld();
             Player.SetParameter(SpecificParameters.CurrentHealth, 50);
             Game.Do("click Bag");
             var screen = Game.Screen();
@@ -232,7 +220,7 @@ namespace Milelix.Tests
         [Fact]
         public void PauseSettingsResumeExitAndGiveUp()
         {
-            var data = Enter();
+            var data = EnterWorld();
             Game.Do("key Escape");
             Assert.Contains("ExitToMenu", Game.Screen());
             Game.Do("key Tab");
@@ -263,7 +251,7 @@ namespace Milelix.Tests
         [Fact]
         public void DeathShowsTheDeathScreen()
         {
-            Enter();
+            EnterWorld();
             Kill(Player);
             Game.Do("run 1");
             Assert.Contains("Title \"YouDied\"", Game.Screen());
@@ -274,7 +262,7 @@ namespace Milelix.Tests
         [Fact]
         public void DebugMenuTeleportsAndAddsTime()
         {
-            Enter();
+            EnterWorld();
             Game.Do("click DebugToggle");
             Assert.Contains("DebugOption(Clone) \"Teleport\"", Game.Screen());
             Game.Do("click Teleport");
