@@ -43,7 +43,7 @@ namespace UnityEngine
             SetTrigger(StringToHash(name));
         }
 
-        /// <summary>The trigger stays set until ResetTrigger, since no transition consumes it here.</summary>
+        /// <summary>The trigger stays set, since no transition consumes it here.</summary>
         public void SetTrigger(int id)
         {
             _triggers.Add(id);
@@ -54,24 +54,9 @@ namespace UnityEngine
             return _triggers.Contains(id);
         }
 
-        public void ResetTrigger(int id)
-        {
-            _triggers.Remove(id);
-        }
-
         public void SetLayerWeight(int layerIndex, float weight)
         {
             _layerWeights[layerIndex] = weight;
-        }
-
-        /// <summary>The base layer (0) weighs 1 until set; other layers 0.</summary>
-        public float GetLayerWeight(int layerIndex)
-        {
-            if (_layerWeights.TryGetValue(layerIndex, out float weight))
-            {
-                return weight;
-            }
-            return layerIndex == 0 ? 1f : 0f;
         }
 
         /// <summary>Advances the animation by deltaTime; there is nothing to evaluate here.</summary>

@@ -59,11 +59,6 @@ namespace UnityEngine
             }
             _blendShapeWeights[index] = value;
         }
-
-        public float GetBlendShapeWeight(int index)
-        {
-            return index >= 0 && index < _blendShapeWeights.Count ? _blendShapeWeights[index] : 0f;
-        }
     }
 
     public class MeshFilter : Component

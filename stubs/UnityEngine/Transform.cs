@@ -164,7 +164,6 @@ namespace UnityEngine
             return Divide(Quaternion.Inverse(_localRotation) * (position - _localPosition), _localScale);
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
