@@ -37,8 +37,8 @@ namespace Milelix.Rpg
                     unit.LookVector,
                     Vector3.up);
 
-                // Signed angles above 30 are skipped, and negative angles of any size are kept.
-                if (angle > 30)
+                // Allies facing more than 30° away from the look direction are skipped.
+                if (Mathf.Abs(angle) > 30)
                     continue;
 
                 var vectorBetween = unit.Position - unitController.UnitState.Position;

@@ -14,6 +14,8 @@ namespace Milelix.Rpg
         {
             if (!Pool.ContainsKey(prefab))
                 Pool.Add(prefab, new List<Transform>());
+            // Instances destroyed with an old world are dropped.
+            Pool[prefab].RemoveAll(inst => inst == null);
 
             if (Pool[prefab].Count <= 0)
             {

@@ -11,7 +11,7 @@ namespace Milelix.Rpg
         {
             if (my == other) return true;
             // Each case lists the types that conflict with it. Keep the lists symmetric when
-            // editing: currently, Shield conflicts with Daggers only from the Daggers side.
+            // editing.
             switch (my)
             {
                 case EquipType.OneHand:
@@ -41,6 +41,7 @@ namespace Milelix.Rpg
                     {
                         case EquipType.TwoHand:
                         case EquipType.Spear:
+                        case EquipType.Daggers:
                             return true;
                     }
 

@@ -13,6 +13,7 @@ namespace Milelix.Rpg
         {
             base.Update(deltaTime);
             
+            AIHelper.CheckEnemies(UnitController, deltaTime);
             if (UnitController.UnitState.UnitAIData.AttackList.Count == 0)
             {
                 UnitController.AIState = AIStateRoster.Get(AIStates.RatAIIdleRandomWalk, UnitController);

@@ -16,8 +16,7 @@ namespace Milelix.Rpg
 
         public void Init(DialogAnswer dialogAnswer, UnitState player, UnitState npc)
         {
-            // The key is shown as it is, without Localize.
-            PhraseText.text = dialogAnswer.TextKeyWithCategory;
+            PhraseText.text = dialogAnswer.TextKeyWithCategory.Localize();
             
             Button.onClick.AddListener(() =>
             {

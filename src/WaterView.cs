@@ -57,6 +57,7 @@ namespace Milelix.Rpg
 
         private void RecalculateMiddleVertices()
         {
+            if (WorldViewer.I == null) return;
             RecalculateVertices(_middleVertices);
         }
         

@@ -45,7 +45,7 @@ namespace Milelix.Rpg
                 // so it falls onto the ground there.
                 if (playerState.IsDead)
                 {
-                    playerState.AddParameter(SpecificParameters.CurrentHealth, playerState.GetParameter(DependedParameters.MaxHealth));
+                    playerState.SetParameter(SpecificParameters.CurrentHealth, playerState.GetParameter(DependedParameters.MaxHealth));
                     playerState.PhysicSurfaceType = PhysicSurfaceTypes.InAir;
                     playerState.Position = GameplaySettings.I.PlayerTown.RestorePlayerSpawn.Position;
                 }

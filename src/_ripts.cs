@@ -83,19 +83,19 @@ namespace Milelix.Rpg
             else if (x == _currentX + 1 && z == _currentZ) MoveRight(x, z);
             else if (x == _currentX - 1 && z == _currentZ) MoveLeft(x, z);
             else if (x == _currentX + 1 && z == _currentZ + 1) {
-                MoveRight(x, z);
+                MoveRight(x, _currentZ);
                 MoveForward(x, z);
             }
             else if (x == _currentX - 1 && z == _currentZ - 1) {
-                MoveLeft(x, z);
+                MoveLeft(x, _currentZ);
                 MoveBack(x, z);
             }
             else if (x == _currentX - 1 && z == _currentZ + 1) {
-                MoveLeft(x, z);
+                MoveLeft(x, _currentZ);
                 MoveForward(x, z);
             }
             else if (x == _currentX + 1 && z == _currentZ - 1) {
-                MoveRight(x, z);
+                MoveRight(x, _currentZ);
                 MoveBack(x, z);
             }
             else MoveAll(x, z);
@@ -209,10 +209,8 @@ namespace Milelix.Rpg
                 // Sampling 2 units ahead of the camera leans the zone grid toward the view
                 // direction.
                 var pos = _cameraTransform.position + _cameraTransform.forward * 2; 
-                // The cast truncates toward zero, so -0.5 and 0.5 both give zone 0. Zone 0 is
-                // therefore twice as wide across the origin.
-                var x = (int) (pos.x / ParticleZoneSize);
-                var z = (int) (pos.z / ParticleZoneSize);
+                var x = Mathf.FloorToInt(pos.x / ParticleZoneSize);
+                var z = Mathf.FloorToInt(pos.z / ParticleZoneSize);
                 if (x == _currentX)
                     if (z == _currentZ)
                         continue;
@@ -392,7 +390,7 @@ namespace Milelix.Rpg
         
         public float DistToCamera => Radius * 2;
 
-        private readonly List<Transform> _grass = new List<Transform>();
+        private readonly List<(Transform Prefab, Transform Instance)> _grass = new List<(Transform Prefab, Transform Instance)>();
         private Transform _cameraTransform;
         private bool _spawned;
         private DZRandom _random;
@@ -426,23 +424,22 @@ namespace Milelix.Rpg
                     Physics.Raycast(new Vector3(l, 0f, k) + transform.position, Vector3.down, out var hitInfo, RayCastLength) && // ray to find ground under grass
                     (Target == null || Target == hitInfo.collider))
                 {
-                    var grassInstance = DetailsPool.Get(Prefab);
+                    var prefab = Prefab;
+                    var grassInstance = DetailsPool.Get(prefab);
                     grassInstance.position = hitInfo.point;
                     grassInstance.rotation = Quaternion.Euler(0f, 360f * _random.Value, 0f);
-                    _grass.Add(grassInstance);
+                    _grass.Add((prefab, grassInstance));
                 }
         }
 
         [ContextMenu("ClearInEditor")]
         private void ClearInEditor() {
-            foreach (var transform in _grass) DestroyImmediate(transform.gameObject);
+            foreach (var grass in _grass) DestroyImmediate(grass.Instance.gameObject);
             _grass.Clear();
         }
         
         private void Clear() {
-            // The Prefab property draws a new random prefab on every access, so the pool key here
-            // is not the one the instance was taken with.
-            foreach (var transform in _grass) DetailsPool.Return(Prefab, transform);
+            foreach (var grass in _grass) DetailsPool.Return(grass.Prefab, grass.Instance);
             _grass.Clear();
         }
         
@@ -493,7 +490,7 @@ namespace Milelix.Rpg
         private void SpawnAtPosition(Vector3 pos)
         {
             // The result is passed to PropsVariants without an index check.
-            var incex = _random.Range(0, PropsVariants.Length - 1);
+            var incex = _random.Range(0, PropsVariants.Length);
             Instantiate(PropsVariants[incex], pos, Quaternion.identity, transform);
         }
     }

@@ -182,6 +182,7 @@ namespace Milelix.Tests
             Assert.True(EquipType.OneHand.IsConflict(EquipType.TwoHand) && EquipType.TwoHand.IsConflict(EquipType.Shield)
                         && EquipType.Bow.IsConflict(EquipType.CrossBow) && EquipType.OneHand.IsConflict(EquipType.OneHand));
             Assert.False(EquipType.OneHand.IsConflict(EquipType.Shield) || EquipType.Bow.IsConflict(EquipType.OneHand));
+            Assert.True(EquipType.Shield.IsConflict(EquipType.Daggers) && EquipType.Daggers.IsConflict(EquipType.Shield));
 
             var player = NewUnit(Player, Shirt);
             var (sword, bow, arrow, shirt) = (Config<HumanoidEquipConfig>(Sword), Config<HumanoidEquipConfig>(Bow),
@@ -292,7 +293,8 @@ namespace Milelix.Tests
                 Assert.Equal(idle, Step(controller));
                 unit.UnitAIData.AttackList.Add(player, 5);
                 Assert.Equal(attack, Step(controller));
-                unit.UnitAIData.AttackList.Clear();
+                // An entry whose time has run out is dropped, and the unit goes back to its idle state
+                unit.UnitAIData.AttackList[player] = -1;
                 Assert.Equal(idle, Step(controller));
             }
 
@@ -317,6 +319,18 @@ namespace Milelix.Tests
             Assert.Equal(typeof(PeopleIdleAIState), Step(Start(guide, AIStates.GuidToPlace)));
             Assert.Empty(guide.UnitAIData.Jobs);
             Assert.Contains(20, player.UnitAIData.CompletedQuestsData);
+
+            // A fighter dodges a unit close in front only when that unit faces its way
+            var fighter = Logic.GameState.World.AllUnits.First(x => x.UnitConfig.Id == Villager);
+            var target = Logic.GameState.World.AllUnits.First(x => x.UnitConfig.Id == Rat);
+            var fighterController = new UnitController(fighter);
+            foreach (var (yaw, dodge) in new[] { (-90f, UnitActionTypes.None), (10f, UnitActionTypes.DodgeLeft) })
+            {
+                (fighter.Position, fighter.Rotation, target.Position) = (new Vector3(100, 0, 100), Quaternion.identity, new Vector3(100, 0, 103));
+                (player.Position, player.Rotation) = (new Vector3(100.5f, 0, 101.5f), Quaternion.Euler(0, yaw, 0));
+                AIHelper.TryStrafeFromFriend(fighterController, target);
+                Assert.Equal(dodge, fighter.ActionState.Type);
+            }
         }
 
         [Fact]

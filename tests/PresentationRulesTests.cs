@@ -175,14 +175,16 @@ namespace Milelix.Tests
                 return kept;
             }
 
-            // Zone 0 spans both sides of the origin; a side step renews one column, a diagonal step five zones.
-            Assert.Equal(900, Kept(-10, 0));
-            Assert.Equal(600, Kept(30, 0));
+            // Zone -1 lies west of the origin: a side step renews one column, a longer jump all nine,
+            // a diagonal step five zones, each with one zone's worth of grass.
+            Assert.Equal(600, Kept(-10, 0));
+            Assert.Equal(0, Kept(30, 0));
             Assert.All(before, x => Assert.InRange(x.position.x, -2, 62));
             Assert.Equal(600, Kept(30, 30));
             Assert.Equal(400, Kept(50, 50));
+            var zones = before.GroupBy(x => (Mathf.FloorToInt(x.position.x / 20), Mathf.FloorToInt(x.position.z / 20)));
+            Assert.All(zones.Where(x => x.Key.Item1 is >= 1 and <= 3 && x.Key.Item2 is >= 1 and <= 3), x => Assert.InRange(x.Count(), 80, 120));
             Assert.Equal(600, Kept(30, 50));
-            Assert.Equal(0, Kept(150, 150));
         }
     }
 }

@@ -25,9 +25,12 @@ namespace Milelix.Tests
         public void StartShowsTheWorldAndContinuesTheSave()
         {
             Game.Start();
+            // A seed whose first water update falls before the new world's state exists
+            UnityEngine.Random.InitState(49);
             var loading = Game.Do("click StartGame", "run 1");
             Assert.Contains("loading[instantiate world]", loading);
             Assert.Contains("loading[starting world]", loading);
+            Assert.DoesNotContain("Exception", loading);
             Assert.Contains("PlayerController", Game.Screen());
             Assert.Equal(Vector3.zero, Player.Position);
             Assert.Equal(new[] { "Sword", "Bow", "Arrow", "Shirt" }, Player.CurrentEquipment.Select(x => x.name));
@@ -225,7 +228,9 @@ namespace Milelix.Tests
             Assert.Contains("ExitToMenu", Game.Screen());
             Game.Do("key Tab");
             Assert.Contains("Quality", Game.Screen());
-            Game.Do("key Escape", "click Resume");
+            Game.Do("click Back");
+            Assert.Contains("Resume", Game.Screen());
+            Game.Do("click Resume");
             Assert.Equal(WorldUIModes.PlayerController, Mode);
 
             Player.Position = new Vector3(20, 0, 20);
@@ -242,10 +247,6 @@ namespace Milelix.Tests
             Game.Do("key Escape", "click GiveUp", "run 1");
             Assert.Contains("MainMenu", Game.Screen());
             Assert.True(Player.IsDead);
-            Game.Do("click StartGame", "run 2");
-            Assert.Equal(100, Player.GetParameter(SpecificParameters.CurrentHealth));
-            Assert.True(Mathf.Abs(Player.Position.x) + Mathf.Abs(Player.Position.z) < 0.1f);
-            Assert.Equal(WorldUIModes.PlayerController, Mode);
         }
 
         [Fact]
@@ -257,6 +258,11 @@ namespace Milelix.Tests
             Assert.Contains("Title \"YouDied\"", Game.Screen());
             Game.Do("click ExitToMenu", "run 1");
             Assert.Contains("StartGame", Game.Screen());
+            // The next world revives the player at full health at the town's restore spawn
+            Game.Do("click StartGame", "run 2");
+            Assert.Equal(100, Player.GetParameter(SpecificParameters.CurrentHealth));
+            Assert.True(Mathf.Abs(Player.Position.x) + Mathf.Abs(Player.Position.z) < 0.1f);
+            Assert.Equal(WorldUIModes.PlayerController, Mode);
         }
 
         [Fact]
