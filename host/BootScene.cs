@@ -650,7 +650,7 @@ namespace Milelix.Host
             var spawner = patch.AddComponent<GrassSpawner>();
             spawner.Radius = 6;
             spawner.Target = ground;
-            spawner.Prefabs = new[] { Model("GrassTuft") };
+            spawner.Prefabs = new[] { Model("GrassTuft"), Model("GrassTuftTall") };
             spawner.RandomConfig = new RandomConfig { Seed = 7 };
 
             // Props stand on the red vertices.
@@ -826,9 +826,9 @@ namespace Milelix.Host
             {
                 PlayerController = BuildPlayerController(warehouse), Inventory = BuildInventory(), Market = BuildMarket(),
                 PlayerTrading = AsRect(BuildTrading("PlayerTrading").gameObject), Pause = BuildPause(), Death = BuildDeath(),
-                Settings = BuildSettings(), Dialog = BuildDialog(), Shop = BuildShop(shop)
+                Settings = BuildSettings(true), Dialog = BuildDialog(), Shop = BuildShop(shop)
             };
-            screens.MainMenu = BuildMainMenu(screens.Shop, screens.Settings);
+            screens.MainMenu = BuildMainMenu(screens.Shop, BuildSettings(false));
 
             var root = Prefab("UI", true);
             var ui = root.AddComponent<UI>();
@@ -1022,13 +1022,15 @@ namespace Milelix.Host
             return AsRect(screen);
         }
 
-        private static RectTransform BuildSettings()
+        // The world's Settings goes back to Pause through Cancel; the menu's closes itself.
+        private static RectTransform BuildSettings(bool inWorld)
         {
             var screen = Prefab("Settings", true);
             Key(Child(screen, "Title"), "Settings");
             var quality = Child(screen, "Quality");
             quality.AddComponent<DropDownQualitySelector>().Dropdown = quality.AddComponent<TMP_Dropdown>();
-            AddButton<BackButton>(screen, "Back");
+            if (inWorld) AddInputButton(screen, "Back", ButtonTypes.Cancel);
+            else AddButton<BackButton>(screen, "Back");
             return AsRect(screen);
         }
 

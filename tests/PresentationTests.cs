@@ -186,11 +186,11 @@ namespace Milelix.Tests
             Assert.Equal(900, Env("Grass").GetComponent<ParticleSystem>().GetParticles(grass));
             Assert.All(grass, x => Assert.True(x.position.y == 0.5f && x.position.x > -23 && x.position.x < 41));
             string Tufts() => string.Join(";", Logic.WorldRoot.GetComponentsInChildren<Transform>()
-                .Where(x => x.name.StartsWith("GrassTuft") && x.gameObject.activeInHierarchy).Select(x => x.position + "" + x.rotation));
+                .Where(x => x.name.StartsWith("GrassTuft") && x.gameObject.activeInHierarchy).Select(x => x.name + x.position + x.rotation));
             var tufts = Tufts();
             Assert.Equal(8, tufts.Split(';').Length);
-            var props = Env("Props").GetComponentsInChildren<Transform>().Skip(1).Select(x => x.position);
-            Assert.Equal(new[] { new Vector3(-10, 0, -5), new Vector3(-6, 0, -1) }, props);
+            var props = Env("Props").GetComponentsInChildren<Transform>().Skip(1).Select(x => x.name + x.position);
+            Assert.Equal(new[] { "Bush(Clone)(-10.00, 0.00, -5.00)", "Stone(Clone)(-6.00, 0.00, -1.00)" }, props);
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, Env("Fence").GetComponent<MeshCollider>().sharedMesh.triangles);
             Assert.Equal("Birds", Env("Ambience").GetComponent<AudioSource>().clip.name);
             Assert.True(Env("Ambience").GetComponent<AudioSource>().isPlaying);
@@ -207,6 +207,12 @@ namespace Milelix.Tests
             Assert.NotEqual(offset, pond.GetVector("_WaveOffset"));
             Assert.NotEqual(blades, Env("Windmill/Blades").localRotation);
             Assert.Equal("", Tufts());
+            Player.Position = Vector3.zero;
+            Game.Do("run 3");
+            Assert.Equal(tufts, Tufts());
+            // The pooled grass goes with the world; the next world lays the same grass again
+            Player.Position = new Vector3(45, 0, 0);
+            Game.Do("run 3", "key Escape", "click ExitToMenu", "run 1", "click StartGame", "run 2");
             Player.Position = Vector3.zero;
             Game.Do("run 3");
             Assert.Equal(tufts, Tufts());
