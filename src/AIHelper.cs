@@ -232,7 +232,7 @@ namespace Milelix.Rpg
             // Any collider inside a 0.2-radius capsule along the line of fire blocks the shot.
             if (Physics.CapsuleCastNonAlloc(
                     sourcePosition,
-                    targetPosition,
+                    sourcePosition,
                     0.2f, 
                     direction,
                     Hits, 

@@ -7,6 +7,7 @@ namespace Milelix.Rpg
     public class ArrowsView : MonoBehaviour
     {
         private readonly Dictionary<ArrowData, ArrowView> _spawnedArrows = new Dictionary<ArrowData, ArrowView>();
+        private readonly List<ArrowData> _arrowsByAge = new List<ArrowData>();
         
         private void OnEnable()
         {
@@ -28,7 +29,7 @@ namespace Milelix.Rpg
         {
             if (_spawnedArrows.Count > 30)
             {
-                ArrowData oldStrike = _spawnedArrows.Keys.First();
+                ArrowData oldStrike = _arrowsByAge[0];
                 GlobalOnShootExpired(oldStrike);
             }
             
@@ -37,6 +38,7 @@ namespace Milelix.Rpg
             newStrike.Init(arrow);
 
             _spawnedArrows.Add(arrow, newStrike);
+            _arrowsByAge.Add(arrow);
         }
 
         private void GlobalOnArrowImpactUnit(ArrowData arrow, UnitState unit)
@@ -84,6 +86,7 @@ namespace Milelix.Rpg
             }
             Destroy(_spawnedArrows[arrow].gameObject);
             _spawnedArrows.Remove(arrow);
+            _arrowsByAge.Remove(arrow);
         }
     }
 }

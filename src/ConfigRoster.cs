@@ -25,15 +25,15 @@ namespace Milelix.Rpg
         public float OneGoldInRubleCurrency = 0.01f;
 
         /// <summary>
-        /// Finds the first config with a matching id, whatever its type. Logs an error and returns
-        /// null when none is found.
+        /// Finds the first config with a matching id. Logs an error and returns null when none is
+        /// found or it is of another type.
         /// </summary>
         public T TryGet<T>(int id) where T : EntityConfig
         {
-            var result = (T) AllGameConfigs.FirstOrDefault(x => x.Id == id);
+            var result = AllGameConfigs.FirstOrDefault(x => x.Id == id) as T;
             if (result == null)
             {
-                Debug.LogError($"Unknown Config ID {id}; {nameof(T)}");
+                Debug.LogError($"Unknown Config ID {id}; {typeof(T).Name}");
             }
 
             return result;

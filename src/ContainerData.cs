@@ -40,6 +40,8 @@ namespace Milelix.Rpg
 		public void Clear()
 		{
 			_inventory.Clear();
+			RecalculateInventoryWeight();
+			OnChanged?.Invoke();
 		}
 
 		/// <summary>
@@ -87,10 +89,11 @@ namespace Milelix.Rpg
 					return result;
 				}
 			}
-			foreach (InventoryItemStack itemStack in values)
+			foreach (InventoryItemStack itemStack in values.OrderByDescending(x => x.Count))
 			{
 				// The whole batch was checked above, so each stack is applied with force; one
-				// failing stack cannot leave the batch half applied.
+				// failing stack cannot leave the batch half applied. Additions go first, so no
+				// entry is dropped at zero midway.
 				TryModify(itemStack, true);
 			}
 			return ContainerModifyResult.Successfully;

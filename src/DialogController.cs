@@ -19,6 +19,8 @@ namespace Milelix.Rpg
         public UnitState CurrentPlayer => Logic.GameState.World.PlayerUnit;
         public UnitState CurrentNpc { get; private set; }
 
+        private Coroutine _process;
+
         public UnitState CurrentFocusUnit
         {
             get
@@ -52,7 +54,7 @@ namespace Milelix.Rpg
             CurrentPlayer.Rotation = Quaternion.LookRotation(-deltaPos, Vector3.up);
             
             OnChanges?.Invoke();
-            CoroutineStarter.I.Execute(Process(dialog, Logic.GameState.World.PlayerUnit, npcUnit));
+            _process = CoroutineStarter.I.Execute(Process(dialog, Logic.GameState.World.PlayerUnit, npcUnit));
         }
 
         public void Reset()
@@ -63,6 +65,9 @@ namespace Milelix.Rpg
             {
                 CurrentNpc.UnitAIData.CompletedDialogsData.Add(CurrentDialog.Id);
             }
+            // The phrases of an aborted dialog stop playing.
+            if (_process != null)
+                CoroutineStarter.I.Break(_process);
             CurrentDialog = null;
             CurrentNpc = null;
             CurrentAnswers = null;

@@ -70,6 +70,7 @@ namespace Milelix.Rpg
                         case EquipType.TwoHand:
                         case EquipType.Daggers:
                         case EquipType.OneHand:
+                        case EquipType.Shield:
                             return true;
                     }
 

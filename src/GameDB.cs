@@ -21,8 +21,8 @@ namespace Milelix.Rpg
         }
 
         /// <summary>
-        /// Signs in anonymously by using the device's unique identifier as the custom ID; both
-        /// PlayFab callbacks are empty, and onLogin and onError are never called.
+        /// Signs in anonymously by using the device's unique identifier as the custom ID, then calls
+        /// onLogin or onError.
         /// </summary>
         private void LoginCustomId(Action onLogin, Action onError = null)
         {
@@ -30,8 +30,10 @@ namespace Milelix.Rpg
             var request = new LoginWithCustomIDRequest {CustomId = deviceId};
             PlayFabClientAPI.LoginWithCustomID(request, result =>
             {
+                onLogin?.Invoke();
             }, error =>
             {
+                onError?.Invoke();
             });
         }
     }

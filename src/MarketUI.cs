@@ -23,6 +23,11 @@ namespace Milelix.Rpg
             InvokeRepeating(nameof(InitHeader), 0f, 1f);
         }
 
+        private void OnDisable()
+        {
+            CancelInvoke(nameof(InitHeader));
+        }
+
         private void InitHeader()
         {
             var marketplace = Logic.GameState.Town.Marketplace;

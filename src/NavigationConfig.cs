@@ -71,9 +71,9 @@ namespace Milelix.Rpg
             {
                 targetPosition = navMeshHit.position;
                 
-                // Wall-sticking units cast up to 10 units upward from the sampled point and take
-                // the hit point instead.
-                if (unitState.UnitConfig.CanStickingToWalls && Physics.Raycast(targetPosition, Vector3.up, out RaycastHit hit, 10, areaMask))
+                // Wall-sticking units cast up to 10 units upward from the sampled point, on the
+                // Default layer the navmesh is built from, and take the hit point instead.
+                if (unitState.UnitConfig.CanStickingToWalls && Physics.Raycast(targetPosition, Vector3.up, out RaycastHit hit, 10, 1))
                 {
                     targetPosition = hit.point;
                 }

@@ -11,6 +11,7 @@ namespace Milelix.Rpg {
     /// Layer mask 1 restricts every cast here to layer 0.
     /// </summary>
     const int Mask = 1;
+    static readonly Collider[] ClimbColliders = new Collider[1];
 
     public void InterpolatePositionOnGround(
       VisibleObjectState visibleObjectState,
@@ -265,9 +266,8 @@ namespace Milelix.Rpg {
         climbPosition = hit.point;
         Vector3 origin = climbPosition + Vector3.up * SimulationConfig.I.GroundToPhysicCenterOffset;
         float unitRadius = SimulationConfig.I.UnitColliderRadius;
-        // The result buffer is null, so this relies on OverlapSphereNonAlloc returning 0 here; the
-        // climb point is accepted only when that count is 0.
-        return Physics.OverlapSphereNonAlloc(origin, unitRadius, null, Mask) == 0;
+        // The climb point is accepted only when no collider overlaps the unit there.
+        return Physics.OverlapSphereNonAlloc(origin, unitRadius, ClimbColliders, Mask) == 0;
       }
       climbPosition = default;
       return false;

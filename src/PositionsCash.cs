@@ -95,10 +95,10 @@ namespace Milelix.Rpg
             {
                 return null;
             }
-            var x = GetX(position);
-            var y = GetY(position);
-            // A point on the far edge of the bounds, or in the truncated remainder, gives an index
-            // equal to the size and throws.
+            // A point on the far edge of the bounds, or in the truncated remainder, goes to the
+            // last sector.
+            var x = Mathf.Min(GetX(position), sizeX - 1);
+            var y = Mathf.Min(GetY(position), sizeZ - 1);
             return cash[x, y];
         }
 

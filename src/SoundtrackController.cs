@@ -159,18 +159,21 @@ namespace Milelix.Rpg
         }
 
         /// <summary>
-        /// Does nothing when the clip is already playing; otherwise it replaces any fade still
-        /// running.
+        /// Stops any fade still running; when the clip is already the current one, it plays on at
+        /// full volume.
         /// </summary>
         private void InitSwitch(AudioClip clip)
         {
             TryInit();
 
-            if (_audioSource.clip == clip)
-                return;
-
             if (_coroutine != null)
                 CoroutineStarter.I.Break(_coroutine);
+
+            if (_audioSource.clip == clip)
+            {
+                _audioSource.volume = 1;
+                return;
+            }
 
             _coroutine = CoroutineStarter.I.Execute(SoundtrackSwitching(clip));
         }

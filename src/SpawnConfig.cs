@@ -22,7 +22,7 @@ namespace Milelix.Rpg
                     if (result == null)
                         result = regionUnitRespawn;
 
-                    if (regionUnitRespawn.Level > result.Level && regionUnitRespawn.Level <= level)
+                    if (regionUnitRespawn.Level <= level && (result.Level > level || regionUnitRespawn.Level > result.Level))
                         result = regionUnitRespawn;
                 }
             }

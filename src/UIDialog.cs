@@ -23,9 +23,12 @@ namespace Milelix.Rpg
         /// </summary>
         private DialogController DialogController => Logic.WorldController.DialogController;
 
+        private DialogController _listenedController;
+
         public void OnEnable()
         {
-            DialogController.OnChanges += OnChanges;
+            _listenedController = DialogController;
+            _listenedController.OnChanges += OnChanges;
             
             // Draws the state immediately, since a change raised while disabled was not heard.
             OnChanges();
@@ -33,7 +36,7 @@ namespace Milelix.Rpg
 
         public void OnDisable()
         {
-            DialogController.OnChanges -= OnChanges;
+            _listenedController.OnChanges -= OnChanges;
         }
 
         private void OnChanges()

@@ -21,6 +21,7 @@ namespace Milelix.Rpg
             if (_player != null)
             {
                 _player.OnParameterChanged += OnParameterChanged;
+                OnParameterChanged(CurrentType, _player.GetParameter(CurrentType));
             }
         }
 

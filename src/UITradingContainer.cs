@@ -114,7 +114,7 @@ namespace Milelix.Rpg
                 {
                     var c = Logic.UI.CardPool.Get(pair.Key, SelectedContainer)
                         .SetCount(selectedCount)
-                        .SetOnInfoClick(() => UIDialogManager.I.ShowItemInfo(new InventoryItemStack() {ItemConfig = pair.Key, Count = pair.Value}, null))
+                        .SetOnInfoClick(() => UIDialogManager.I.ShowItemInfo(new InventoryItemStack() {ItemConfig = pair.Key, Count = SelectedItems.GetCount(pair.Key)}, null))
                         .SetOnClick(() =>
                         {
                             SelectedItems.TryModify(pair.Key, -1);

@@ -88,10 +88,10 @@ namespace Milelix.Rpg
             set
             {
                 _questsForCompleting = new List<QuestConfig>();
+                QuestsForCompletingID = new List<int>();
                 foreach (var item in value)
                 {
                     _questsForCompleting.Add(item);
-                    // Ids are appended to the existing list rather than replacing it.
                     QuestsForCompletingID.Add(item.Id);
                 }
             }
@@ -161,11 +161,12 @@ namespace Milelix.Rpg
 
         public void CompleteJob(AIJob job)
         {
-            // The quests are marked complete on the target unit, not on this unit.
+            // The quests are marked complete on the target unit, not on this unit; a target no
+            // longer in the world completes none.
             Jobs.Remove(job);
             foreach (var quest in job.QuestsForCompleting)
             {
-                job.TargetUnit.UnitAIData.CompleteQuest(quest);
+                job.TargetUnit?.UnitAIData.CompleteQuest(quest);
             }
         }
 

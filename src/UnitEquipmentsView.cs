@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Milelix.Rpg
@@ -23,23 +24,22 @@ namespace Milelix.Rpg
         public Transform Helmet;
 
         /// <summary>
-        /// Editor context menu only; DestroyImmediate on a Transform field removes that component
-        /// reference, not the whole bone object.
+        /// Editor context menu only; destroys the mount objects, so the fields read as null after.
         /// </summary>
         [ContextMenu("RemoveAll")]
         private void RemoveAll()
         {
-            DestroyImmediate(Bow);
-            DestroyImmediate(Crossbow);
-            DestroyImmediate(Helmet);
-            DestroyImmediate(Shield);
-            DestroyImmediate(BowSheath);
-            DestroyImmediate(CrossbowSheath);
-            DestroyImmediate(OneHand);
-            DestroyImmediate(ShieldSheath);
-            DestroyImmediate(TwoHand);
-            DestroyImmediate(OneHandSheath);
-            DestroyImmediate(TwoHandSheath);
+            if (Bow != null) DestroyImmediate(Bow.gameObject);
+            if (Crossbow != null) DestroyImmediate(Crossbow.gameObject);
+            if (Helmet != null) DestroyImmediate(Helmet.gameObject);
+            if (Shield != null) DestroyImmediate(Shield.gameObject);
+            if (BowSheath != null) DestroyImmediate(BowSheath.gameObject);
+            if (CrossbowSheath != null) DestroyImmediate(CrossbowSheath.gameObject);
+            if (OneHand != null) DestroyImmediate(OneHand.gameObject);
+            if (ShieldSheath != null) DestroyImmediate(ShieldSheath.gameObject);
+            if (TwoHand != null) DestroyImmediate(TwoHand.gameObject);
+            if (OneHandSheath != null) DestroyImmediate(OneHandSheath.gameObject);
+            if (TwoHandSheath != null) DestroyImmediate(TwoHandSheath.gameObject);
         }
         
         /// <summary>
@@ -70,10 +70,10 @@ namespace Milelix.Rpg
                 return;
             if (templateTransform == null)
                 return;
-            // The template mount must have a parent; its bone is looked up among direct children
-            // of this transform only, since Transform.Find takes a path, not a deep search.
+            // The template mount must have a parent; its bone is looked up by name anywhere below
+            // this transform.
             var parentName = templateTransform.parent.name;
-            var parentInChild = transform.Find(parentName);
+            var parentInChild = GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x.name == parentName);
             if (parentInChild == null)
             {
                 Debug.Log("Не удалось найти похожую кость");

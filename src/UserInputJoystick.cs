@@ -36,7 +36,6 @@ namespace Milelix.Rpg
 
             // Example: with screen height 1080 the limit is 108, so a 54-pixel drag gives 0.5.
             _value = delta / maxDelta;
-            Update();
         }
 
         public void OnPointerUp(PointerEventData eventData)

@@ -76,7 +76,7 @@ namespace Milelix.Rpg
         } 
 
         /// <summary>
-        /// Casts down from GlobalRiverDeep above the point. Only the first hit is used, and its
+        /// Casts down from GlobalRiverDeep above the point. Only the nearest hit is used, and its
         /// slope sets the flow.
         /// </summary>
         public bool CheckPointInRiver(Vector3 point, ref Vector3 surfPoint, ref Vector3 speed)
@@ -87,6 +87,8 @@ namespace Milelix.Rpg
                 SimulationConfig.I.GlobalRiverDeep + SimulationConfig.I.PhysicSafeDist, RiverMask);
             if (hitCount <= 0) return false;
             var hit = PhysicHelper.Hits[0];
+            for (var i = 1; i < hitCount; i++)
+                if (PhysicHelper.Hits[i].distance < hit.distance) hit = PhysicHelper.Hits[i];
             surfPoint = hit.point;
             var hitAngle = Quaternion.FromToRotation(Vector3.up, hit.normal);
             // The normal flattened to XZ points downhill, then is rotated by the tilt. A tilt of

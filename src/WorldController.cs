@@ -141,6 +141,7 @@ namespace Milelix.Rpg
             _nextCheckRespawnTime = Logic.GameState.World.CurrentTime + 1;
 
             var allRespawnConfigs = Logic.CurrentWorldGameObject.SpawnConfig.RegionUnitRespawns;
+            if (allRespawnConfigs.Count == 0) return;
             // Wraps the index, including when the config list has become shorter.
             if (_nextCheckRespawnIndex >= allRespawnConfigs.Count) _nextCheckRespawnIndex = 0;
             var respawnConfig = Logic.CurrentWorldGameObject.SpawnConfig.RegionUnitRespawns[_nextCheckRespawnIndex];

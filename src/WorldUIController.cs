@@ -29,8 +29,9 @@ namespace Milelix.Rpg
         private void OnEnable()
         {
             I = this;
-            // The mode field starts as None, so this assignment always runs the setter and shows
-            // the first screen.
+            // The mode field is set back to None, so this assignment always runs the setter and
+            // shows the first screen, also when enabled again.
+            _currentMode = WorldUIModes.None;
             CurrentMode = WorldUIModes.PlayerController;
             Logic.WorldController.PlayerUnitController.OnContainerOpened += OnContainerOpened;
         }

@@ -183,6 +183,7 @@ namespace Milelix.Tests
                         && EquipType.Bow.IsConflict(EquipType.CrossBow) && EquipType.OneHand.IsConflict(EquipType.OneHand));
             Assert.False(EquipType.OneHand.IsConflict(EquipType.Shield) || EquipType.Bow.IsConflict(EquipType.OneHand));
             Assert.True(EquipType.Shield.IsConflict(EquipType.Daggers) && EquipType.Daggers.IsConflict(EquipType.Shield));
+            Assert.True(EquipType.Shield.IsConflict(EquipType.Spear) && EquipType.Spear.IsConflict(EquipType.Shield));
 
             var player = NewUnit(Player, Shirt);
             var (sword, bow, arrow, shirt) = (Config<HumanoidEquipConfig>(Sword), Config<HumanoidEquipConfig>(Bow),

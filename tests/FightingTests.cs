@@ -99,6 +99,19 @@ namespace Milelix.Tests
             Assert.Equal(9, Count(Player, 5));
             Assert.Equal(52, Hp(bandit));
             Assert.Contains("Damage \"-8\"", Game.Screen());
+
+            // Past 31 arrows lying about, each new shot takes away the oldest
+            Player.Position = new Vector3(100, 0, 100);
+            Player.ContainerData.TryModify(ConfigRoster.I.TryGet<InventoryItemConfig>(5), 30);
+            var shots = new List<ArrowView>();
+            for (var i = 0; i < 100 && shots.Count < 31; i++)
+            {
+                var before = Logic.WorldRoot.GetComponentsInChildren<ArrowView>();
+                Game.Do("click Shoot", "run 1");
+                shots.AddRange(Logic.WorldRoot.GetComponentsInChildren<ArrowView>().Except(before));
+            }
+            Assert.True(arrow == null);
+            Assert.All(shots, x => Assert.True(x != null));
         }
 
         [Fact]
@@ -201,6 +214,15 @@ namespace Milelix.Tests
                 }
             }
             Assert.Equal(new[] { UnitFightingStates.Range, UnitFightingStates.Idle, UnitFightingStates.Melee }, stances);
+
+            // The Rock behind the player does not block the line of fire: it shoots from where it stands
+            bandit.Position = new Vector3(0, 0, -2);
+            Player.Position = new Vector3(0, 0, 13.2f);
+            var hp = Hp(Player);
+            Game.Do("run 10");
+            Assert.Equal(UnitFightingStates.Range, bandit.FightingState);
+            Assert.Equal(new Vector3(0, 0, -2), bandit.Position);
+            Assert.True(Hp(Player) < hp);
         }
 
         [Fact]

@@ -95,6 +95,13 @@ namespace Milelix.Tests
             Game.Do("run 2");
             Assert.Equal("WildernessDay", Clip());
             Assert.True(music.GetComponent<AudioSource>().isPlaying);
+
+            // A warning called off while the zone music still fades out leaves that music playing, at full volume.
+            music.SetMode(SoundtrackMode.Warning);
+            Game.Do("run 0.3");
+            music.SetMode(SoundtrackMode.Zone, far);
+            Game.Do("run 2");
+            Assert.Equal(("WildernessDay", 1f), (Clip(), music.GetComponent<AudioSource>().volume));
         }
 
         [Fact]

@@ -27,6 +27,7 @@ namespace Milelix.Tests
             // A batch is netted per item and checked on net weight, all or nothing.
             Assert.Equal(ContainerModifyResult.Deficit, box.TryModify(new[] { Stack(sword, 1), Stack(Apple, 2), Stack(Apple, -6) }));
             Assert.Equal(ContainerModifyResult.Successfully, box.TryModify(new[] { Stack(Apple, 2), Stack(Apple, -4) }));
+            Assert.Equal(ContainerModifyResult.Successfully, box.TryModify(new[] { Stack(Apple, -2), Stack(Apple, 2) }));
             Assert.Equal((1, 0), (box.GetCount(Apple), box.GetCount(sword)));
             box.TryModify(sword, 65);
             box.TryModify(Item(6), 4);

@@ -106,12 +106,15 @@ namespace Milelix.Tests
 
             Warehouse.TryModify(Gold, 5);
             Market.TryModify(Item(6), 1);
+            // Loaded past its limit, the market still restocks in full
+            Market.TryModify(Item(3), 334, true);
             var marketplace = Logic.GameState.Town.Marketplace;
             marketplace.StartProductionTime = Logic.GameState.Now.AddSeconds(-300);
             Assert.Contains("RefreshCost \"MarketplaceUpdate 2 GoldCoin\"", Game.Do("run 1", "show"));
             screen = Game.Do("click Refresh", "show");
             Assert.Equal(3, Warehouse.GetCount(Gold));
             Assert.Equal(0, Market.GetCount(Item(6)));
+            Assert.InRange(Market.GetCount(Apple), 3, 6);
             Assert.DoesNotContain("\"Shirt\"", screen);
             Assert.Equal(Logic.GameState.Now, marketplace.StartProductionTime);
             Assert.Contains("Timer \"MarketplaceUpdateTimer 0h : 10m : 0s\"", screen);

@@ -69,6 +69,12 @@ namespace Milelix.Tests
             Assert.Same(spawn.Get(42, 0), camp.Config);
             Assert.DoesNotContain(bandit, World.AllUnits);
             Assert.False(((UnitState)camp.States.Single()).IsDead);
+
+            // A world with no respawn entries keeps its clock running.
+            spawn.RegionUnitRespawns.Clear();
+            var time = World.CurrentTime;
+            Assert.DoesNotContain("Exception", Game.Do("run 12"));
+            Assert.True(World.CurrentTime > time + 11.5);
         }
 
         [Fact]
@@ -86,6 +92,9 @@ namespace Milelix.Tests
             own.RegionUnitRespawns = new List<RegionRespawn> { Region(5, 2), Region(5, 3), Region(6, 0) };
             Assert.Same(own.RegionUnitRespawns[0], own.Get(5, 0));
             Assert.Same(own.RegionUnitRespawns[1], own.Get(5, 3));
+            // Levels listed highest first
+            own.RegionUnitRespawns = new List<RegionRespawn> { Region(5, 3), Region(5, 1), Region(5, 2) };
+            Assert.Same(own.RegionUnitRespawns[2], own.Get(5, 2));
         }
 
         [Fact]
@@ -97,7 +106,8 @@ namespace Milelix.Tests
             var b = new Dot { Position = new Vector3(14, 0, 1) };
             var corner = new Dot { Position = new Vector3(-50, 0, -50) };
             var outside = new Dot { Position = new Vector3(60, 0, 0) };
-            foreach (var dot in new[] { a, b, corner, outside })
+            var farEdge = new Dot { Position = new Vector3(50, 0, -50) };
+            foreach (var dot in new[] { a, b, corner, outside, farEdge })
             {
                 cash.OnPositionUpdated(dot);
             }
@@ -105,6 +115,7 @@ namespace Milelix.Tests
             Assert.Equal(new[] { a }, cash.GetInRadius(new Vector3(1, 0, 1), 5));
             Assert.Equal(new[] { a, b }, cash.GetInBounds(new Bounds(Vector3.zero, new Vector3(30, 10, 30))).OrderBy(x => x.Position.x));
             Assert.Equal(new[] { corner }, cash.GetClosest(new Vector3(-49, 0, -49), 1));
+            Assert.Equal(new[] { farEdge }, cash.GetClosest(new Vector3(49, 0, -49), 1));
             Assert.Empty(cash.GetInRadius(new Vector3(49, 0, 0), 20));
 
             a.Position = new Vector3(44, 0, 44);
@@ -164,6 +175,15 @@ namespace Milelix.Tests
             Assert.True(physic.TryGetClimbPoint(new Vector3(0, 0, 13.3f), Vector3.forward, 1.5f, 0.3f, out var top));
             Assert.Equal(1.2f, top.y, 3);
             Assert.False(physic.TryGetClimbPoint(new Vector3(0, 0, 10), Vector3.forward, 1.5f, 0.3f, out _));
+            // A roof just above the ledge leaves no room to stand there.
+            var roof = new GameObject("Roof");
+            roof.AddComponent<MeshCollider>().sharedMesh = new Mesh
+            {
+                vertices = new[] { new Vector3(-1, 2.2f, 13.5f), new Vector3(-1, 2.2f, 15.5f), new Vector3(1, 2.2f, 15.5f), new Vector3(1, 2.2f, 13.5f) },
+                triangles = new[] { 0, 1, 2, 0, 2, 3 }
+            };
+            Assert.False(physic.TryGetClimbPoint(new Vector3(0, 0, 13.3f), Vector3.forward, 1.5f, 0.3f, out _));
+            Object.DestroyImmediate(roof);
             Player.Position = new Vector3(0, 0, 12);
             Assert.Equal(13.29f, physic.UnitColliderInterpolate(Player, new Vector3(0, 0, 15), Vector3.up).z, 2);
             Assert.Equal(new Vector3(2.5f, -3, 0), physic.RecalculateVelocityInFreeFalling(new Vector3(3, 0, 0), 0.5f));
