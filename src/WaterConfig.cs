@@ -81,14 +81,10 @@ namespace Milelix.Rpg
         /// </summary>
         public bool CheckPointInRiver(Vector3 point, ref Vector3 surfPoint, ref Vector3 speed)
         {
-            var hitCount = Physics.RaycastNonAlloc(
+            if (!Physics.Raycast(
                 point + Vector3.up * SimulationConfig.I.GlobalRiverDeep, Vector3.down,
-                PhysicHelper.Hits,
-                SimulationConfig.I.GlobalRiverDeep + SimulationConfig.I.PhysicSafeDist, RiverMask);
-            if (hitCount <= 0) return false;
-            var hit = PhysicHelper.Hits[0];
-            for (var i = 1; i < hitCount; i++)
-                if (PhysicHelper.Hits[i].distance < hit.distance) hit = PhysicHelper.Hits[i];
+                out var hit,
+                SimulationConfig.I.GlobalRiverDeep + SimulationConfig.I.PhysicSafeDist, RiverMask)) return false;
             surfPoint = hit.point;
             var hitAngle = Quaternion.FromToRotation(Vector3.up, hit.normal);
             // The normal flattened to XZ points downhill, then is rotated by the tilt. A tilt of
