@@ -16,8 +16,7 @@ namespace Milelix.Rpg
             _arrow = arrow;
             _velocity = arrow.VelocityVector;
 
-            WeaponView weaponPrefab = arrow.Config.WeaponView;
-            _weaponView = Instantiate(weaponPrefab, transform);
+            _weaponView = Instantiate(arrow.Config.WeaponView, transform);
 
             angle = UnityEngine.Random.value * 360f;
             
@@ -43,12 +42,12 @@ namespace Milelix.Rpg
                     Time.deltaTime);
         }
 
-        public void OnImpact(RaycastHit rh)
+        public void OnImpact(RaycastHit hit)
         {
             _arrow = null;
-            transform.position = rh.point;
+            transform.position = hit.point;
             Vector3 random = new Vector3(GetRnd(), GetRnd(), GetRnd());
-            transform.forward = - rh.normal + random;
+            transform.forward = - hit.normal + random;
         }
 
         public void OnImpact(BoneView bone)

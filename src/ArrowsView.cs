@@ -28,15 +28,14 @@ namespace Milelix.Rpg
         {
             if (_spawnedArrows.Count > 30)
             {
-                ArrowData oldStrike = _arrowsByAge[0];
-                GlobalOnShootExpired(oldStrike);
+                GlobalOnShootExpired(_arrowsByAge[0]);
             }
             
-            ArrowView newStrike = new GameObject("Arrow").AddComponent<ArrowView>();
-            newStrike.transform.SetParent(Logic.WorldRoot);
-            newStrike.Init(arrow);
+            ArrowView arrowView = new GameObject("Arrow").AddComponent<ArrowView>();
+            arrowView.transform.SetParent(Logic.WorldRoot);
+            arrowView.Init(arrow);
 
-            _spawnedArrows.Add(arrow, newStrike);
+            _spawnedArrows.Add(arrow, arrowView);
             _arrowsByAge.Add(arrow);
         }
 
@@ -47,10 +46,10 @@ namespace Milelix.Rpg
                 return;
             }
             
-            var views = WorldViewer.I.TryGetView(unit).Bones;
+            var bones = WorldViewer.I.TryGetView(unit).Bones;
             BoneView boneView = null;
             var distance = float.MaxValue;
-            foreach (var bone in views)
+            foreach (var bone in bones)
             {
                 float newDist = Vector3.Distance(arrow.Position, bone.transform.position);
                 if (newDist > distance)
@@ -67,14 +66,14 @@ namespace Milelix.Rpg
             _spawnedArrows[arrow].OnImpact(boneView);
         }
 
-        private void GlobalOnArrowImpactObject(ArrowData arrow, RaycastHit rh)
+        private void GlobalOnArrowImpactObject(ArrowData arrow, RaycastHit hit)
         {
             if (!_spawnedArrows.ContainsKey(arrow))
             {
                 return;
             }
             
-            _spawnedArrows[arrow].OnImpact(rh);
+            _spawnedArrows[arrow].OnImpact(hit);
         }
 
         private void GlobalOnShootExpired(ArrowData arrow)

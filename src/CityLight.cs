@@ -9,25 +9,25 @@ namespace Milelix.Rpg
     public class CityLight : MonoBehaviour
     {
         public Light Light;
-        float _baseInt;
+        float _baseIntensity;
 
         void OnEnable()
         {
             // The authored intensity is captured on enable and restored on disable, so an inactive
             // lamp keeps its original value.
-            _baseInt = Light.intensity;
+            _baseIntensity = Light.intensity;
         }
 
         void OnDisable()
         {
-            Light.intensity = _baseInt;
+            Light.intensity = _baseIntensity;
         }
 
         void Update()
         {
             var target = (LightingController.I.CurrentArea == LightingAreaTypes.ClosedDarkArea || LightingController.I.CurrentArea == LightingAreaTypes.ClosedLightArea || LightingController.I.CurrentGlobalSun>0.1f)
                 ? 0
-                : _baseInt;
+                : _baseIntensity;
             // Fades by one third of a unit per real second, independent of time scale.
             Light.intensity = Mathf.MoveTowards(Light.intensity, target, Time.unscaledDeltaTime / 3);
         }

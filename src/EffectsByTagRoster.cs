@@ -24,16 +24,15 @@ namespace Milelix.Rpg
         /// </summary>
         public Transform GetPrefab(string tag, float surfaceNormalY)
         {
-            var effect = Effects.FirstOrDefault(x => x.Tag == tag && x.MinYNormal >= surfaceNormalY)?.Effect ?? Default;
-            return effect;
+            return Effects.FirstOrDefault(x => x.Tag == tag && x.MinYNormal >= surfaceNormalY)?.Effect ?? Default;
         }
 
-        public void Spawn(RaycastHit rh)
+        public void Spawn(RaycastHit hit)
         {
             // The rotation is then overridden by pointing forward along the normal. The effect is
             // destroyed after 5 seconds.
-            var spawned = GameObject.Instantiate(GetPrefab(rh.transform.tag, rh.normal.y), rh.point, Quaternion.AngleAxis(0, rh.normal));
-            spawned.transform.forward = rh.normal;
+            var spawned = GameObject.Instantiate(GetPrefab(hit.transform.tag, hit.normal.y), hit.point, Quaternion.AngleAxis(0, hit.normal));
+            spawned.transform.forward = hit.normal;
             GameObject.Destroy(spawned.gameObject, 5);
         }
 

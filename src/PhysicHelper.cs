@@ -69,9 +69,8 @@ namespace Milelix.Rpg {
       );
       var halfVerticalDistance = SimulationConfig.I.GroundToPhysicCenterOffset;
 
-      var maxStepDistance = 0f;
       // Reach is this frame's travel plus four collider radii so a fast unit still finds the wall.
-      maxStepDistance = (visibleObjectState.Velocity*deltaTime).magnitude+SimulationConfig.I.UnitColliderRadius*4;
+      var maxStepDistance = (visibleObjectState.Velocity*deltaTime).magnitude+SimulationConfig.I.UnitColliderRadius*4;
       
       //up to down
       RaycastHit hit;
@@ -224,16 +223,16 @@ namespace Milelix.Rpg {
             out hit, distance + SimulationConfig.I.PhysicSafeDist, Mask)) {
         // Stops PhysicSafeDist short of the hit, clamped to [0, distance] so a hit closer than the
         // safe gap never moves the unit backward.
-        var subtract = Mathf.Clamp(hit.distance - SimulationConfig.I.PhysicSafeDist, 0, distance);
-        unitFinishPosition = unit.Position + unitPath * subtract;
-        unitRayOrigin += unitPath * subtract;
+        var allowedDistance = Mathf.Clamp(hit.distance - SimulationConfig.I.PhysicSafeDist, 0, distance);
+        unitFinishPosition = unit.Position + unitPath * allowedDistance;
+        unitRayOrigin += unitPath * allowedDistance;
         // Slides the rest of the path along the hit surface; a near-zero projection (head-on hit)
         // skips the second cast and the unit stays at the stop point.
         unitPath = Vector3.ProjectOnPlane(unitPath, hit.normal);
         float magnitude = unitPath.magnitude;
         if (magnitude > 0.1f && magnitude <= 1f) {
           unitPath = unitPath.normalized;
-          distance -= subtract;
+          distance -= allowedDistance;
 
           if (Physics.SphereCast(unitRayOrigin, unitColliderRadius, unitPath,
             out hit, distance + SimulationConfig.I.PhysicSafeDist, Mask)) {
@@ -276,8 +275,7 @@ namespace Milelix.Rpg {
     public bool CheckCanMoveUnderWater(UnitState unit) {
       // Movement under water is allowed only when nothing lies within 2 units below the water
       // balance point.
-      var result = !Physics.Raycast(unit.GetWaterBalancePoint(), Vector3.down, 2, Mask);
-      return result;
+      return !Physics.Raycast(unit.GetWaterBalancePoint(), Vector3.down, 2, Mask);
     }
 
     public Vector3 RecalculateArrowVelocity(Vector3 velocity, float ballisticCoefficient, float deltaTime) {

@@ -28,9 +28,9 @@ namespace Milelix.Rpg
             cash = new List<T>[sizeX, sizeZ];
             for (var x = 0; x < sizeX; x++)
             {
-                for (var y = 0; y < sizeZ; y++)
+                for (var z = 0; z < sizeZ; z++)
                 {
-                    cash[x, y] = new List<T>();
+                    cash[x, z] = new List<T>();
                 }
             }
         }
@@ -66,26 +66,26 @@ namespace Milelix.Rpg
         private IEnumerable<IEnumerable<T>> GetSectors(Vector3 position, float minRadius)
         {
             var x = GetX(position);
-            var y = GetY(position);
+            var z = GetZ(position);
 
             // Adds one extra ring of sectors; for radius 15 and size 10 that is 2, a 5 by 5 block.
-            var dPos = (int) (minRadius / sectorSize + 1);
-            for (var dx = x - dPos; dx <= x + dPos; dx++)
+            var sectorRadius = (int) (minRadius / sectorSize + 1);
+            for (var dx = x - sectorRadius; dx <= x + sectorRadius; dx++)
             {
-                for (var dy = y - dPos; dy <= y + dPos; dy++)
+                for (var dz = z - sectorRadius; dz <= z + sectorRadius; dz++)
                 {
-                    if (dx < 0 || dy < 0 || dx >= sizeX || dy >= sizeZ)
+                    if (dx < 0 || dz < 0 || dx >= sizeX || dz >= sizeZ)
                     {
                         continue;
                     }
 
-                    yield return cash[dx, dy];
+                    yield return cash[dx, dz];
                 }
             }
         }
 
         private int GetX(Vector3 p) => (int) ((p.x + _allWorldBounds.extents.x - _allWorldBounds.center.x) / sectorSize);
-        private int GetY(Vector3 p) => (int) ((p.z + _allWorldBounds.extents.z - _allWorldBounds.center.z) / sectorSize);
+        private int GetZ(Vector3 p) => (int) ((p.z + _allWorldBounds.extents.z - _allWorldBounds.center.z) / sectorSize);
         /// <summary>
         /// Returns null outside the bounds, so those objects are tracked but found by no query.
         /// </summary>
@@ -98,8 +98,8 @@ namespace Milelix.Rpg
             // A point on the far edge of the bounds, or in the truncated remainder, goes to the
             // last sector.
             var x = Mathf.Min(GetX(position), sizeX - 1);
-            var y = Mathf.Min(GetY(position), sizeZ - 1);
-            return cash[x, y];
+            var z = Mathf.Min(GetZ(position), sizeZ - 1);
+            return cash[x, z];
         }
 
         public void OnPositionUpdated(T model)
@@ -131,7 +131,7 @@ namespace Milelix.Rpg
 
             if (model is UnitState unitState && Logic.GameState.World.PlayerUnit != unitState && unitState.Id == 1022)
             {
-                Debug.Log(string.Format("id:{0}; Sector X:{1}; Y:{2};", unitState.Id, GetX(model.Position), GetY(model.Position)));
+                Debug.Log(string.Format("id:{0}; Sector X:{1}; Y:{2};", unitState.Id, GetX(model.Position), GetZ(model.Position)));
             }
             prevSector?.Remove(model);
             newSector?.Add(model);

@@ -23,7 +23,7 @@ namespace Milelix.Rpg
             _unit = unit;
 
             _lastHealth = _unit.GetParameter(SpecificParameters.CurrentHealth);
-            _unit.OnParameterChanged += OnDamageChanged;
+            _unit.OnParameterChanged += OnHealthChanged;
 
             // Parked far off screen until the first Update places it.
             transform.position = Vector3.up * 10000f;
@@ -31,10 +31,10 @@ namespace Milelix.Rpg
 
         private void OnDisable()
         {
-            _unit.OnParameterChanged -= OnDamageChanged;
+            _unit.OnParameterChanged -= OnHealthChanged;
         }
 
-        private void OnDamageChanged(SpecificParameters type, float value)
+        private void OnHealthChanged(SpecificParameters type, float value)
         {
             if (type != SpecificParameters.CurrentHealth)
             {

@@ -36,7 +36,7 @@ namespace Milelix.Rpg
         /// <summary>
         /// Both arguments are ignored, and the value is read fresh on any change.
         /// </summary>
-        private void OnParameterChanged(SpecificParameters arg1, float arg2)
+        private void OnParameterChanged(SpecificParameters type, float value)
         {
             var currentValue = _player.GetParameter(CurrentType);
 

@@ -32,7 +32,7 @@ namespace Milelix.Rpg
             }
         }
 
-        private void OnParameterChanged(SpecificParameters arg1, float arg2)
+        private void OnParameterChanged(SpecificParameters type, float value)
         {
             var currentValue = _player.GetParameter(CurrentType);
             var maxValue = _player.GetParameter(MaxType);

@@ -21,15 +21,15 @@ namespace Milelix.Rpg
                 return;
             }
 
-            var defaultPos = Camera.main.WorldToScreenPoint(controller.Input.SelectedTarget.Position);
+            var screenPos = Camera.main.WorldToScreenPoint(controller.Input.SelectedTarget.Position);
 
-            if (defaultPos.z < 0)
+            if (screenPos.z < 0)
             {
                 // Moves the button off screen when the target is behind the camera.
-                defaultPos = Vector3.up * 5000;
+                screenPos = Vector3.up * 5000;
             }
             
-            SelectDynamicButton.position = defaultPos;
+            SelectDynamicButton.position = screenPos;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Milelix.Rpg
         /// A failed lookup is not cached, so it is tried again on the next access.
         /// </summary>
         [JsonIgnore]
-        UnitState _escortedUnit;
+        UnitState _targetUnit;
         [JsonIgnore]
         LocationConfig _locationConfig;
         [JsonIgnore]
@@ -31,21 +31,21 @@ namespace Milelix.Rpg
         {
             get
             {
-                if(_escortedUnit != null)
+                if(_targetUnit != null)
                 {
-                    return _escortedUnit;
+                    return _targetUnit;
                 }
-                _escortedUnit = Logic.GameState.World.UnitStatesData.FirstOrDefault(x => x.Id == TargetObjectID);
-                return _escortedUnit;
+                _targetUnit = Logic.GameState.World.UnitStatesData.FirstOrDefault(x => x.Id == TargetObjectID);
+                return _targetUnit;
             }
             set
             {
-                _escortedUnit = value;
+                _targetUnit = value;
                 // Assigning null clears the cache but keeps the old Id, so the getter will look
                 // the old target up again.
-                if (_escortedUnit != null)
+                if (_targetUnit != null)
                 {
-                    TargetObjectID = _escortedUnit.Id;
+                    TargetObjectID = _targetUnit.Id;
                 }
             }
         }

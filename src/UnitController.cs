@@ -14,7 +14,7 @@ namespace Milelix.Rpg
 	/// </summary>
 	public class UnitController : ObjectController
 	{
-		private Dictionary<SpecificParameters, float> _energiRestoreDelays;
+		private Dictionary<SpecificParameters, float> _energyRestoreDelays;
 
 		private UnitState _unitState;
 
@@ -64,12 +64,12 @@ namespace Milelix.Rpg
 		public void LifeParamsUpdate(float deltaTime)
 		{
 			// Delays are built lazily on the first call, from the cooldown values at that moment.
-			if (_energiRestoreDelays == null)
+			if (_energyRestoreDelays == null)
 			{
-				_energiRestoreDelays = new Dictionary<SpecificParameters, float>();
-				foreach (var couldDownPair in UnitEnergyHelper.AllCouldDownParams)
+				_energyRestoreDelays = new Dictionary<SpecificParameters, float>();
+				foreach (var cooldownPair in UnitEnergyHelper.AllCouldDownParams)
 				{
-					_energiRestoreDelays.Add(couldDownPair.Key, _unitState.GetParameter(couldDownPair.Value));
+					_energyRestoreDelays.Add(cooldownPair.Key, _unitState.GetParameter(cooldownPair.Value));
 				}
 			}
 
@@ -82,17 +82,16 @@ namespace Milelix.Rpg
 					continue;
 				}
 
-				if (_energiRestoreDelays[pair.Key] < 0)
+				if (_energyRestoreDelays[pair.Key] < 0)
 				{
 					// Restores in one step, not gradually: the current value is set to the full
 					// max.
 					_unitState.SetParameter(pair.Key, _unitState.GetParameter(pair.Value));
-					var currentMinParameter = _unitState.GetParameter(UnitEnergyHelper.AllCouldDownParams[pair.Key]);
-					_energiRestoreDelays[pair.Key] = currentMinParameter;
+					_energyRestoreDelays[pair.Key] = _unitState.GetParameter(UnitEnergyHelper.AllCouldDownParams[pair.Key]);
 				}
 				else
 				{
-					_energiRestoreDelays[pair.Key] -= deltaTime;
+					_energyRestoreDelays[pair.Key] -= deltaTime;
 				}
 			}
 		}
@@ -107,8 +106,8 @@ namespace Milelix.Rpg
 
 			// Pitch is adjusted separately from body yaw, at up to 180 degrees per second about
 			// the unit's right axis.
-			var additionalXPI = Vector3.SignedAngle(_unitState.LookVector, Input.LookAxis, _unitState.RightAxis);
-			_unitState.LookXRotation = Mathf.MoveTowardsAngle(_unitState.LookXRotation, _unitState.LookXRotation + additionalXPI, 180 * deltaTime);
+			var pitchDelta = Vector3.SignedAngle(_unitState.LookVector, Input.LookAxis, _unitState.RightAxis);
+			_unitState.LookXRotation = Mathf.MoveTowardsAngle(_unitState.LookXRotation, _unitState.LookXRotation + pitchDelta, 180 * deltaTime);
 		}
 
 		private void UpdateTurn(float deltaTime)
@@ -154,11 +153,11 @@ namespace Milelix.Rpg
 		private void UpdateVelocity(float deltaTime)
 		{
 			//Двигаемся либо назад медленее, или вперед увеличивая скорость.
-			var forwardAxs = Input.MoveForwardAxis;
+			var forwardAxis = Input.MoveForwardAxis;
 			// Backward input is capped at half speed; for example input -1 with speed 4 targets 2
 			// units per second backward.
-			forwardAxs = Mathf.Clamp(forwardAxs, -0.5f, 1f);
-			var targetVelocity = Forward * forwardAxs * _unitState.UnitConfig.MainMovementSpeed;
+			forwardAxis = Mathf.Clamp(forwardAxis, -0.5f, 1f);
+			var targetVelocity = Forward * forwardAxis * _unitState.UnitConfig.MainMovementSpeed;
 			// Velocity approaches the target at a fixed acceleration rather than snapping to it.
 			_unitState.Velocity = Vector3.MoveTowards(_unitState.Velocity, targetVelocity, _unitState.UnitConfig.MainMovementSpeedChangePerSecond * deltaTime);
 		}
@@ -191,12 +190,12 @@ namespace Milelix.Rpg
 			UpdateVelocity(deltaTime);
 			// _additionalVelocity carries the water push from the previous tick and is cleared on
 			// every surface change.
-			var moveStep = _unitState.GetWaterBalancePoint() + (_unitState.Velocity + _additionalVelocity) * deltaTime;
-			WaterConfig.I.CheckPointInWater(moveStep, out var newPoint, out var newAdditionalVelocity);
+			var nextBalancePoint = _unitState.GetWaterBalancePoint() + (_unitState.Velocity + _additionalVelocity) * deltaTime;
+			WaterConfig.I.CheckPointInWater(nextBalancePoint, out var newPoint, out var newAdditionalVelocity);
 			_additionalVelocity = newAdditionalVelocity;
-			var newPoint2 = newPoint + _unitState.GetWaterSurfaceOffset();
+			var nextPosition = newPoint + _unitState.GetWaterSurfaceOffset();
 			_unitState.SetUpAxis(Vector3.up);
-			_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, newPoint2, Vector3.up);
+			_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, nextPosition, Vector3.up);
 			// Reaching detectable ground ends swimming.
 			if (Logic.PhysicHelper.TryDetectGround(_unitState.Position, out _, Vector3.up, false))
 			{
@@ -212,9 +211,9 @@ namespace Milelix.Rpg
 			}
 
 			UpdateVelocityUnderWater(deltaTime);
-			var moveStep = _unitState.Position + (_unitState.Velocity + _additionalVelocity) * deltaTime;
+			var nextPosition = _unitState.Position + (_unitState.Velocity + _additionalVelocity) * deltaTime;
 			_unitState.SetUpAxis(Vector3.up);
-			_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, moveStep, Vector3.up);
+			_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, nextPosition, Vector3.up);
 			var balancePoint = _unitState.GetWaterBalancePoint();
 			WaterConfig.I.CheckPointInWater(balancePoint, out var newPoint, out var newAdditionalVelocity);
 			_additionalVelocity = newAdditionalVelocity;
@@ -229,10 +228,10 @@ namespace Milelix.Rpg
 		private void UpdateVelocityUnderWater(float deltaTime)
 		{
 			//Двигаемся либо назад медленее, или вперед увеличивая скорость.
-			var forwardAxs = Input.MoveForwardAxis;
-			forwardAxs = Mathf.Clamp(forwardAxs, -0.5f, 1f);
+			var forwardAxis = Input.MoveForwardAxis;
+			forwardAxis = Mathf.Clamp(forwardAxis, -0.5f, 1f);
 			// Underwater movement follows the look vector, so pitching up or down changes depth.
-			var targetVelocity = _unitState.LookVector * forwardAxs * _unitState.UnitConfig.MainMovementSpeed;
+			var targetVelocity = _unitState.LookVector * forwardAxis * _unitState.UnitConfig.MainMovementSpeed;
 			_unitState.Velocity = Vector3.MoveTowards(_unitState.Velocity, targetVelocity, _unitState.UnitConfig.MainMovementSpeedChangePerSecond * deltaTime);
 		}
 
@@ -331,8 +330,7 @@ namespace Milelix.Rpg
 						continue;
 					}
 
-					var canStartDialog = dialogConfig.CheckStartConditions(_unitState, npc);
-					if (!canStartDialog)
+					if (!dialogConfig.CheckStartConditions(_unitState, npc))
 					{
 						continue;
 					}
@@ -412,9 +410,9 @@ namespace Milelix.Rpg
 			HitCollider hitCollider = null;
 			var minDist = 0f;
 			var fov = _unitState.GetParameter(DependedParameters.MeleeAttackAngle);
-			foreach (var unit in _unitState.UnitAIData.AttackList)
+			foreach (var pair in _unitState.UnitAIData.AttackList)
 			{
-				var enemyUnit = unit.Key;
+				var enemyUnit = pair.Key;
 				foreach (var enemyCollider in enemyUnit.UnitConfig.Colliders)
 				{
 					var worldEnemyPosition = enemyUnit.Position + enemyUnit.Rotation * enemyCollider.Position;
@@ -481,9 +479,9 @@ namespace Milelix.Rpg
 					foreach (var enemyCollider in attackedUnit.UnitConfig.Colliders)
 					{
 						var worldEnemyPosition = attackedUnit.Position + attackedUnit.Rotation * enemyCollider.Position;
-						var dist = enemyCollider.HalfSize + arrow.Config.RangeBonusDetectHit;
+						var hitRadius = enemyCollider.HalfSize + arrow.Config.RangeBonusDetectHit;
 
-						if (Vector3.Distance(stepPosition, worldEnemyPosition) < dist)
+						if (Vector3.Distance(stepPosition, worldEnemyPosition) < hitRadius)
 						{
 							arrow.Hit.HitCollider = enemyCollider;
 							arrow.Hit.AttackDirection = moveDirection;
@@ -579,8 +577,8 @@ namespace Milelix.Rpg
 		private void InAir(float deltaTime)
 		{
 			// Realigns the up axis with world up, for example after jumping off a wall.
-			var turnToLookPoint = Quaternion.FromToRotation(_unitState.UpAxis, Vector3.up);
-			_unitState.Rotation = turnToLookPoint * _unitState.Rotation;
+			var alignUpRotation = Quaternion.FromToRotation(_unitState.UpAxis, Vector3.up);
+			_unitState.Rotation = alignUpRotation * _unitState.Rotation;
 			_unitState.Velocity = Logic.PhysicHelper.RecalculateVelocityInFreeFalling(_unitState.Velocity, deltaTime);
 			var newPosition = Logic.PhysicHelper.CalculateNextPosition(_unitState, deltaTime);
 			var balancePoint = newPosition - _unitState.GetWaterSurfaceOffset();
@@ -591,9 +589,9 @@ namespace Milelix.Rpg
 			}
 
 			// Landing is only checked while falling, so a rising jump never snaps to the ground.
-			if (_unitState.Velocity.y < 0 && Logic.PhysicHelper.TryDetectGround(newPosition, out var hitResult, _unitState.UpAxis))
+			if (_unitState.Velocity.y < 0 && Logic.PhysicHelper.TryDetectGround(newPosition, out var groundPoint, _unitState.UpAxis))
 			{
-				_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, hitResult, _unitState.UpAxis);
+				_unitState.Position = Logic.PhysicHelper.UnitColliderInterpolate(_unitState, groundPoint, _unitState.UpAxis);
 				SetPhysicSurfaceType(PhysicSurfaceTypes.OnGround);
 				_unitState.InitRandomAction(UnitActionTypes.Landing, true);
 			}

@@ -47,19 +47,19 @@ namespace Milelix.Rpg
         /// </summary>
         Vector3 GetClosestHitPosition(Vector3 position)
         {
-            var linq = SpawnPoints.First();
+            var closestPoint = SpawnPoints.First();
             var distance = float.MaxValue;
             foreach (var spawnPoint in SpawnPoints)
             {
                 var d = Vector3.Distance(spawnPoint.Transform.position, position);
                 if (d <= distance)
                 {
-                    linq = spawnPoint;
+                    closestPoint = spawnPoint;
                     distance = d;
                 }
             }
 
-            return linq.Get();
+            return closestPoint.Get();
         }
     }
 }

@@ -567,12 +567,12 @@ namespace Milelix.Rpg
         public void ApplyHit(Hit hit)
         {
             if (IsDead) return;
-            var stab = Mathf.Clamp(hit.DamageCutting - GetParameter(DependedParameters.ProtectionCutting), 0, float.PositiveInfinity);
+            var cutting = Mathf.Clamp(hit.DamageCutting - GetParameter(DependedParameters.ProtectionCutting), 0, float.PositiveInfinity);
             var crush = Mathf.Clamp(hit.DamageCrushing - GetParameter(DependedParameters.ProtectionCrushing), 0, float.PositiveInfinity);
-            var snipe = Mathf.Clamp(hit.DamageStabbing - GetParameter(DependedParameters.ProtectionStabbing), 0, float.PositiveInfinity);
+            var stabbing = Mathf.Clamp(hit.DamageStabbing - GetParameter(DependedParameters.ProtectionStabbing), 0, float.PositiveInfinity);
             var stop = Mathf.Clamp(hit.DamageStopping - GetParameter(DependedParameters.ProtectionStopping), 0, float.PositiveInfinity);
             var poison = Mathf.Clamp(hit.DamagePoison - GetParameter(DependedParameters.ProtectionPoison), 0, float.PositiveInfinity);
-            var sum = stab + crush + snipe + stop + poison;
+            var sum = cutting + crush + stabbing + stop + poison;
             if (hit.HitCollider != null) sum *= hit.HitCollider.DamageMultiplier;
             hit.CompletedDamagePercent = sum / GetParameter(DependedParameters.MaxHealth);
             hit.CompletedDamage = sum;

@@ -59,15 +59,15 @@ namespace Milelix.Rpg
             if (darkDist < 3) darkDist = 3;
             // Query with the larger range; each candidate is then checked against the range that
             // actually applies to it.
-            var dists = positionCash.GetInRadius(unitState.Position, Mathf.Max(darkDist, lightDist));
-            foreach (var dist in dists)
+            var candidates = positionCash.GetInRadius(unitState.Position, Mathf.Max(darkDist, lightDist));
+            foreach (var candidate in candidates)
             {
-                if (dist == unitState) continue;
+                if (candidate == unitState) continue;
                 var unitFocus = unitState.GetFocusPoint();
-                var visionPoint = dist.GetFocusPoint();
-                var side = visionPoint - unitFocus;
-                var angle = Vector3.Angle(unitState.LookVector, side);
-                var uDist = side.magnitude;
+                var visionPoint = candidate.GetFocusPoint();
+                var toTarget = visionPoint - unitFocus;
+                var angle = Vector3.Angle(unitState.LookVector, toTarget);
+                var distance = toTarget.magnitude;
 
                 float realDist;
                 // Non-player units see behind themselves (beyond 90 degrees from LookVector) only
@@ -86,15 +86,15 @@ namespace Milelix.Rpg
                 }
 
                 // A target can cap how far away it can be seen, e.g. 10 when lightDist is 25.
-                if (realDist > dist.MaxViewDist)
-                    realDist = dist.MaxViewDist;
+                if (realDist > candidate.MaxViewDist)
+                    realDist = candidate.MaxViewDist;
                 
-                if (uDist > realDist) continue;
+                if (distance > realDist) continue;
 
                 // Only non-player units need a clear line between focus points; any collider along
                 // the ray hides the target. The player skips this test.
-                if (playerMode == false && Physics.Raycast(unitFocus, side, uDist)) continue;
-                yield return dist;
+                if (playerMode == false && Physics.Raycast(unitFocus, toTarget, distance)) continue;
+                yield return candidate;
             }
         }
     }

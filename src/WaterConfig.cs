@@ -55,11 +55,11 @@ namespace Milelix.Rpg
                 if (point.z > _excludeAreasZMaxs[i]) continue;
                 return new Vector3(point.x, _excludeAreasYs[i], point.z);
             }
-            var addX = (float) Logic.GameState.World.CurrentTime * Speed; 
-            // Averaging two sines and adding 1 keeps add in [0, 2]. The surface therefore stays
-            // between GlobalSeeLevel and GlobalSeeLevel + 2 * Amplitude.
-            var add = (Mathf.Sin(point.x / Step + addX) + Mathf.Sin(point.z / Step + addX)) / 2 + 1;
-            var levelWithAddons = GlobalSeeLevel + add * Amplitude;
+            var wavePhase = (float) Logic.GameState.World.CurrentTime * Speed; 
+            // Averaging two sines and adding 1 keeps waveHeight in [0, 2]. The surface therefore
+            // stays between GlobalSeeLevel and GlobalSeeLevel + 2 * Amplitude.
+            var waveHeight = (Mathf.Sin(point.x / Step + wavePhase) + Mathf.Sin(point.z / Step + wavePhase)) / 2 + 1;
+            var levelWithAddons = GlobalSeeLevel + waveHeight * Amplitude;
             return new Vector3(point.x, levelWithAddons, point.z);
         }
 
@@ -86,16 +86,16 @@ namespace Milelix.Rpg
                 out var hit,
                 SimulationConfig.I.GlobalRiverDeep + SimulationConfig.I.PhysicSafeDist, RiverMask)) return false;
             surfPoint = hit.point;
-            var hitAngle = Quaternion.FromToRotation(Vector3.up, hit.normal);
+            var slopeRotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
             // The normal flattened to XZ points downhill, then is rotated by the tilt. A tilt of
             // 0.2 degrees or less gives no flow.
-            var clearSpeed = hit.normal; clearSpeed.y = 0;
-            clearSpeed = hitAngle * clearSpeed.normalized;
-            var angle = Quaternion.Angle(Quaternion.identity, hitAngle);
-            var clearSpeedAngleMultiplier = angle > 0.2f
+            var flowDirection = hit.normal; flowDirection.y = 0;
+            flowDirection = slopeRotation * flowDirection.normalized;
+            var angle = Quaternion.Angle(Quaternion.identity, slopeRotation);
+            var flowSpeed = angle > 0.2f
                 ? Mathf.Clamp(angle * SimulationConfig.I.GlobalRiverSpeedByAngleMultiplier, SimulationConfig.I.GlobalRiverMinSpeed,  SimulationConfig.I.GlobalRiverMaxSpeed)
                 : 0;
-            speed = clearSpeed * clearSpeedAngleMultiplier; 
+            speed = flowDirection * flowSpeed; 
             return true;
         }
 

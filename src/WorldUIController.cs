@@ -93,9 +93,9 @@ namespace Milelix.Rpg
                         // opening the inventory.
                         if (UIBuildingAction.CurrentBuilding != null)
                         {
-                            var c = Logic.WorldController.PlayerUnitController.UnitState.ContainerData;
-                            var b = Logic.GameState.Town.GetBuilding(UIBuildingAction.CurrentBuilding).ContainerData;
-                            UITrading.InitParams(c, b, () =>
+                            var playerContainer = Logic.WorldController.PlayerUnitController.UnitState.ContainerData;
+                            var buildingContainer = Logic.GameState.Town.GetBuilding(UIBuildingAction.CurrentBuilding).ContainerData;
+                            UITrading.InitParams(playerContainer, buildingContainer, () =>
                             {
                                 I.CurrentMode = WorldUIModes.PlayerController;
                             });
