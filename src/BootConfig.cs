@@ -20,9 +20,9 @@ namespace Milelix.Rpg
             }
         }
         
-        public static void Init(BootConfig instBootConfig)
+        public static void Init(BootConfig bootConfig)
         {
-            _inst = instBootConfig;
+            _inst = bootConfig;
         }
 
         public WorldConfig World;

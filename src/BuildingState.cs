@@ -20,13 +20,13 @@ namespace Milelix.Rpg
         [JsonIgnore]
         public BuildingLevelData LevelData => Config.Levels[Level];
         [JsonIgnore]
-        public bool CanWork => Config.Type != default(BuildingTypes) 
+        public bool CanWork => Config.Type != BuildingTypes.Production 
                                || WorkContainerData.MaxContainerWeight > WorkContainerData.InventoryWeight;
 
         [JsonIgnore]
         public bool NeedExecuteAction => EndProductionTime <= Logic.GameState.Now;
         [JsonIgnore]
-        public ContainerData WorkContainerData => Config.Type == default(BuildingTypes) 
+        public ContainerData WorkContainerData => Config.Type == BuildingTypes.Production 
             ? Logic.GameState.Town.Warehouse.ContainerData
             : ContainerData;
 
@@ -40,7 +40,7 @@ namespace Milelix.Rpg
             get
             {
                 float seconds = LevelData.UpdateInterval;
-                if (Config.Type == default(BuildingTypes))
+                if (Config.Type == BuildingTypes.Production)
                 {
                     seconds /= Logic.Shop.GetGameplayMultiplier(GameplayMultiplierTypes.TownProductionMultiplier);
                 }
@@ -68,12 +68,12 @@ namespace Milelix.Rpg
                 return;
             }
             
-            var Now = Logic.GameState.Now; 
+            var now = Logic.GameState.Now; 
 
             if (!CanWork) StartProductionTime = DateTime.MaxValue;
             else if (StartProductionTime == DateTime.MaxValue)
             {
-                StartProductionTime = Now;
+                StartProductionTime = now;
             }
 
             const int MAX_RETRIES = 3;
@@ -88,7 +88,7 @@ namespace Milelix.Rpg
                         break;
                     }
                         
-                    StartProductionTime = Now;
+                    StartProductionTime = now;
                     break;
                 }
             }

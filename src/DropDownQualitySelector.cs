@@ -34,9 +34,9 @@ namespace Milelix.Rpg
             Dropdown.onValueChanged.RemoveAllListeners();
         }
 
-        private void OnSelect(int v)
+        private void OnSelect(int qualityIndex)
         {
-            QualitySettingsAdapter.SwitchTo(v);
+            QualitySettingsAdapter.SwitchTo(qualityIndex);
         }
     }
 }

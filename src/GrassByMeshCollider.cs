@@ -28,7 +28,7 @@ namespace Milelix.Rpg
         private int _currentX = int.MaxValue;
         private int _currentZ = int.MaxValue;
         private int[][] _zones;
-        private float _yUpPoint;
+        private float _rayStartY;
         private float _rayLength;
         private Vector3 _upOffset = new Vector3(0, .5f, 0);
         
@@ -50,7 +50,7 @@ namespace Milelix.Rpg
             var bounds = MeshCollider.sharedMesh.bounds;
             // The rays start 1 unit above the top of the collider mesh bounds and run 2 units past
             // its bottom, so every surface in the bounds is crossed.
-            _yUpPoint = bounds.center.y + bounds.extents.y + 1f;
+            _rayStartY = bounds.center.y + bounds.extents.y + 1f;
             _rayLength = bounds.extents.y * 2 + 2;
             _zones = new int[ParticlesZoneCount][];
 
@@ -217,7 +217,7 @@ namespace Milelix.Rpg
         }
 
         private void Place(int zoneIndex, int zoneX, int zoneZ) {
-            float Offset() => Random.Range(-ParticlesInterval, ParticlesInterval);
+            float Jitter() => Random.Range(-ParticlesInterval, ParticlesInterval);
             // Turns the slot index into a cell offset from -1 to 1. For example slot 6 gives x-1
             // and z+1.
             zoneX += zoneIndex % 3 - 1;
@@ -227,8 +227,8 @@ namespace Milelix.Rpg
             for (var j = 0; j < ZoneSizeInParticles; j++) {
                 // Each particle is jittered up to one interval either way, so neighbouring cells
                 // can overlap.
-                var position = new Vector3(zoneX * ParticleZoneSize + i * ParticlesInterval + Offset(), _yUpPoint,
-                    zoneZ * ParticleZoneSize + j * ParticlesInterval + Offset());
+                var position = new Vector3(zoneX * ParticleZoneSize + i * ParticlesInterval + Jitter(), _rayStartY,
+                    zoneZ * ParticleZoneSize + j * ParticlesInterval + Jitter());
                 var hitsCount = Physics.RaycastNonAlloc(position, Vector3.down, PhysicHelper.Hits, _rayLength, LayerMask);
                 // A particle with no ground under it is parked at the world origin, not removed.
                 if (hitsCount <= 0) position = Vector3.zero;

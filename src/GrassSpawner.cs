@@ -23,7 +23,7 @@ namespace Milelix.Rpg
         private Transform _cameraTransform;
         private bool _spawned;
         private DZRandom _random;
-        private Transform Prefab => Prefabs[_random.Range(0, Prefabs.Length)];
+        private Transform RandomPrefab => Prefabs[_random.Range(0, Prefabs.Length)];
 
 
         private void Start() => InvokeRepeating(nameof(TrySpawn), 1, 1);
@@ -47,13 +47,13 @@ namespace Milelix.Rpg
             // RandomConfig.
             if (_random == null) _random = new DZRandom(RandomConfig);
             else _random.Reset();
-            for (float l = -Radius; l < Radius; l += Step) 
-            for (float k = -Radius; k < Radius; k += Step) 
-                if (l * l + k * k <= Radius * Radius && _random.Value <= Chance &&
-                    Physics.Raycast(new Vector3(l, 0f, k) + transform.position, Vector3.down, out var hitInfo, RayCastLength) && // ray to find ground under grass
+            for (float dx = -Radius; dx < Radius; dx += Step) 
+            for (float dz = -Radius; dz < Radius; dz += Step) 
+                if (dx * dx + dz * dz <= Radius * Radius && _random.Value <= Chance &&
+                    Physics.Raycast(new Vector3(dx, 0f, dz) + transform.position, Vector3.down, out var hitInfo, RayCastLength) && // ray to find ground under grass
                     (Target == null || Target == hitInfo.collider))
                 {
-                    var prefab = Prefab;
+                    var prefab = RandomPrefab;
                     var grassInstance = DetailsPool.Get(prefab);
                     grassInstance.position = hitInfo.point;
                     grassInstance.rotation = Quaternion.Euler(0f, 360f * _random.Value, 0f);

@@ -48,10 +48,10 @@ namespace Milelix.Rpg
                 return;
 
             UpdateSun();
-            var playerPoint = WorldViewer.I.CameraController.transform.position;
+            var cameraPoint = WorldViewer.I.CameraController.transform.position;
             // The zone is taken from the camera position, not the player's, so what is shown
             // follows the view.
-            _areaType = GetAreaType(playerPoint);
+            _areaType = GetAreaType(cameraPoint);
             // Direct sun reaches only open zones; closed zones get zero.
             Sun.intensity = GetSunViewIntensity(_areaType);
 
@@ -73,7 +73,7 @@ namespace Milelix.Rpg
                 }
             }
             
-            MinLight.transform.position = playerPoint;
+            MinLight.transform.position = cameraPoint;
             // The fill light at the camera is the complement of the sun: full when the sun is off.
             MinLight.intensity = 1 - Sun.intensity;
             MinLight.range = _minLightBaseRange * Logic.Shop.GetGameplayMultiplier(GameplayMultiplierTypes.NightVision);
@@ -86,13 +86,13 @@ namespace Milelix.Rpg
         {
             // Day fraction 0..1; for example, with a day of 1200 and a time of 1500, 300/1200
             // gives 0.25.
-            var time = (float)((Logic.GameState.World.CurrentTime % Climatic.DayDuration) / (float)Climatic.DayDuration);
-            CurrentGlobalSun = Climatic.SunLighting.Evaluate(time);
+            var dayFraction = (float)((Logic.GameState.World.CurrentTime % Climatic.DayDuration) / Climatic.DayDuration);
+            CurrentGlobalSun = Climatic.SunLighting.Evaluate(dayFraction);
 
             // A day fraction of 0.25 gives 0 degrees and 0.5 gives 90, turning the sun a full
             // circle per day.
-            var eulerY = (time - 0.25f) * 360;
-            Sun.transform.eulerAngles = new Vector3(eulerY, 0, 0);
+            var sunPitch = (dayFraction - 0.25f) * 360;
+            Sun.transform.eulerAngles = new Vector3(sunPitch, 0, 0);
         }
 
         float GetSunViewIntensity(LightingAreaTypes areaType)

@@ -10,10 +10,10 @@ namespace Milelix.Rpg
         /// </summary>
         public ObjectView Create(VisibleObjectState visibleObjectState)
         {
-            var newEquipView = Object.Instantiate(visibleObjectState.VisibleObjectConfig.View,
+            var view = Object.Instantiate(visibleObjectState.VisibleObjectConfig.View,
                 visibleObjectState.Position, visibleObjectState.Rotation, Logic.WorldRoot);
-            newEquipView.Init(visibleObjectState);
-            return newEquipView;
+            view.Init(visibleObjectState);
+            return view;
         }
     }
 }

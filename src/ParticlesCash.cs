@@ -26,9 +26,9 @@ namespace Milelix.Rpg
             ParticleSystem.GetParticles(_allParticles);
             
             for (var i = 0; i < _allParticles.Length; i++) {
-                var particles = _allParticles[i];
-                particles.position = Vector3.zero;
-                _allParticles[i] = particles;
+                var particle = _allParticles[i];
+                particle.position = Vector3.zero;
+                _allParticles[i] = particle;
             }
             ParticleSystem.SetParticles(_allParticles);
 

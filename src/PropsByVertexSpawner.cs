@@ -42,8 +42,8 @@ namespace Milelix.Rpg
         private void SpawnAtPosition(Vector3 pos)
         {
             // The result is passed to PropsVariants without an index check.
-            var incex = _random.Range(0, PropsVariants.Length);
-            Instantiate(PropsVariants[incex], pos, Quaternion.identity, transform);
+            var index = _random.Range(0, PropsVariants.Length);
+            Instantiate(PropsVariants[index], pos, Quaternion.identity, transform);
         }
     }
 }

@@ -13,9 +13,9 @@ namespace Milelix.Rpg
         {
             if (LightingController.I == null)
                 return;
-            var l = LightingController.I.CurrentViewSun;
+            var sunIntensity = LightingController.I.CurrentViewSun;
             // Renderer.material makes a per-renderer material instance on first access.
-            Renderer.material.color = new Color(l, l, l);
+            Renderer.material.color = new Color(sunIntensity, sunIntensity, sunIntensity);
         }
     }
 }

@@ -26,9 +26,9 @@ namespace Milelix.Rpg
 
             foreach (var stack in data.Items)
             {
-                var t = Logic.UI.CardPool.Get(stack.ItemConfig, RewardContainer);
-                _cards.Add(t);
-                t.SetCount(stack.Count).SetOnClick(() => UIDialogManager.I.ShowItemInfo(stack));
+                var card = Logic.UI.CardPool.Get(stack.ItemConfig, RewardContainer);
+                _cards.Add(card);
+                card.SetCount(stack.Count).SetOnClick(() => UIDialogManager.I.ShowItemInfo(stack));
             }
 
             // Safe to add here because the manager destroys and recreates the dialog on every

@@ -78,7 +78,7 @@ namespace Milelix.Rpg
                 }
                 else
                 {
-                    var c = Logic.UI.CardPool.Get(stack.ItemConfig, InventoryContainer)
+                    var card = Logic.UI.CardPool.Get(stack.ItemConfig, InventoryContainer)
                         .SetCount(inventoryCurrent)
                         .SetOnInfoClick(() => UIDialogManager.I.ShowItemInfo(stack, null))
                         .SetOnClick(() =>
@@ -88,7 +88,7 @@ namespace Milelix.Rpg
                             SelectedItems.TryModify(stack.ItemConfig, 1);
                             UpdateCards();
                         });
-                    _inventoryCards.Add(c.Config, c);
+                    _inventoryCards.Add(card.Config, card);
                 }
             }
 
@@ -112,7 +112,7 @@ namespace Milelix.Rpg
                 }
                 else
                 {
-                    var c = Logic.UI.CardPool.Get(pair.Key, SelectedContainer)
+                    var card = Logic.UI.CardPool.Get(pair.Key, SelectedContainer)
                         .SetCount(selectedCount)
                         .SetOnInfoClick(() => UIDialogManager.I.ShowItemInfo(new InventoryItemStack() {ItemConfig = pair.Key, Count = SelectedItems.GetCount(pair.Key)}, null))
                         .SetOnClick(() =>
@@ -120,7 +120,7 @@ namespace Milelix.Rpg
                             SelectedItems.TryModify(pair.Key, -1);
                             UpdateCards();
                         });
-                    _selectedCards.Add(c.Config, c);
+                    _selectedCards.Add(card.Config, card);
                 }
             }
 

@@ -45,15 +45,15 @@ namespace Milelix.Rpg
 		public void Process(float deltaTime, VisibleObjectState focusObject)
 		{
 			float nextTime = _time + deltaTime;
-			foreach (UnitAnimationEvent _event in _events)
+			foreach (UnitAnimationEvent animationEvent in _events)
 			{
 				// Each event fires once, in the tick whose half-open interval [_time, nextTime)
 				// contains its time.
-				if (_event.Time < _time || _event.Time >= nextTime)
+				if (animationEvent.Time < _time || animationEvent.Time >= nextTime)
 				{
 					continue;
 				}
-				OnEvent?.Invoke(_event);
+				OnEvent?.Invoke(animationEvent);
 			}
 			// Movement is clamped to the duration, but events are checked over the full unclamped
 			// step.
@@ -103,9 +103,9 @@ namespace Milelix.Rpg
 			{
 				return nextMoveTargetPoint.Value.Position;
 			}
-			float curDeltaTime = endTime - startTime;
-			float deltaTime = nextMoveTargetPoint.Value.Time - startTime;
-			return Vector3.Lerp(UnitState.Position, nextMoveTargetPoint.Value.Position, curDeltaTime / deltaTime);
+			float elapsedTime = endTime - startTime;
+			float timeToTarget = nextMoveTargetPoint.Value.Time - startTime;
+			return Vector3.Lerp(UnitState.Position, nextMoveTargetPoint.Value.Position, elapsedTime / timeToTarget);
 		}
 
 		private void ProcessOnGroundMove(float startTime, float endTime)
@@ -127,8 +127,7 @@ namespace Milelix.Rpg
 
 		private void ProcessGlobalMove(float startTime, float endTime)
 		{
-			Vector3 newPosition = GetNextPosition(startTime, endTime);
-			UnitState.Position = newPosition;
+			UnitState.Position = GetNextPosition(startTime, endTime);
 		}
 
 		/// <summary>
@@ -175,8 +174,7 @@ namespace Milelix.Rpg
 				MoveTargetPoint resultPoint = moveTargetPoint;
 				// Rotation and position are read when the action starts, so points given relative
 				// to the unit become fixed world positions.
-				Vector3 pos = UnitState.Rotation * resultPoint.Position;
-				resultPoint.Position = pos + UnitState.Position;
+				resultPoint.Position = UnitState.Rotation * resultPoint.Position + UnitState.Position;
 				_moveTargetPoints.Add(resultPoint);
 			}
 		}

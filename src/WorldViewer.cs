@@ -34,11 +34,11 @@ namespace Milelix.Rpg
             removeList.Clear();
             // Removals are collected first because the dictionary cannot change during its own
             // loop.
-            foreach (var unit in createdViews.Keys)
+            foreach (var state in createdViews.Keys)
             {
-                if (!Logic.WorldController.PlayerUnitController.IsVisible(unit)) removeList.Add(unit);
+                if (!Logic.WorldController.PlayerUnitController.IsVisible(state)) removeList.Add(state);
             }
-            foreach (var unit in removeList) Remove(unit);
+            foreach (var state in removeList) Remove(state);
             
             // The player is added first, so the camera attaches to the player view.
             TryAdd(Logic.GameState.World.PlayerUnit, true);
