@@ -96,22 +96,22 @@ namespace Milelix.Rpg
             var attackList = unitController.UnitState.UnitAIData.AttackList;
 
             // Keys are copied because entries are removed or changed during the loop.
-            foreach (var kvp in attackList.Keys.ToArray())
+            foreach (var target in attackList.Keys.ToArray())
             {
-                if (attackList[kvp] < 0)
+                if (attackList[target] < 0)
                 {
-                    attackList.Remove(kvp);
+                    attackList.Remove(target);
                 }
                 else
                 {
                     // A dead target's remaining time is capped at 1 second so it drops out of the
                     // list soon.
-                    if (kvp.IsDead && attackList[kvp] > 1)
+                    if (target.IsDead && attackList[target] > 1)
                     {
-                        attackList[kvp] = 1;
+                        attackList[target] = 1;
                     }
 
-                    attackList[kvp] -= deltaTime;
+                    attackList[target] -= deltaTime;
                 }
             }
 
@@ -201,9 +201,7 @@ namespace Milelix.Rpg
             
             // The unit moves forward only when facing within 20° of the path; otherwise it turns
             // in place.
-            var sensitivity = Vector3.Angle(state.LookVector, pathFinder.GetDirection()) > 20f ? 0 : speed;
-
-            unitController.Input.MoveForwardAxis = sensitivity;
+            unitController.Input.MoveForwardAxis = Vector3.Angle(state.LookVector, pathFinder.GetDirection()) > 20f ? 0 : speed;
         }
 
         public static void MeleeMoveToEnemy(UnitController unitController, VisibleObjectState targetEnemy, PathFinder pathFinder)
@@ -246,22 +244,22 @@ namespace Milelix.Rpg
 
         public static Vector3 CalculateRangeAimVector(UnitController unitController, VisibleObjectState target)
         {
-            var normalVector = target.GetFocusPoint() - unitController.UnitState.GetFocusPoint();
+            var aimVector = target.GetFocusPoint() - unitController.UnitState.GetFocusPoint();
             
             if (unitController.UnitState.TryGetCurrentShell(out var weaponEquipConfig))
             {
                 // Lift grows with distance over projectile speed. For example, distance 20,
                 // velocity 40 and coefficient 9.8 give 20/40*9.8/2 = 2.45 added upward to the unit
                 // direction before renormalising.
-                var deltaAngle = normalVector.magnitude / weaponEquipConfig.RangeVelocity * weaponEquipConfig.RangeGravityCoefficient / 2;
+                var lift = aimVector.magnitude / weaponEquipConfig.RangeVelocity * weaponEquipConfig.RangeGravityCoefficient / 2;
 
-                normalVector = normalVector.normalized;
-                normalVector += Vector3.up * deltaAngle;
+                aimVector = aimVector.normalized;
+                aimVector += Vector3.up * lift;
                 
-                return normalVector.normalized;
+                return aimVector.normalized;
             }
 
-            return normalVector.normalized;
+            return aimVector.normalized;
         } 
     }
 }

@@ -57,11 +57,11 @@ namespace Milelix.Rpg
             {
                 try
                 {
-                    var decompressString = StringCompressor.DecompressString(json);
+                    var decompressedJson = StringCompressor.DecompressString(json);
 
-                    Debug.Log("load -> " + decompressString);
+                    Debug.Log("load -> " + decompressedJson);
                     
-                    GameState = Newtonsoft.Json.JsonConvert.DeserializeObject<GameState>(decompressString, _jsonSerializerSettings);
+                    GameState = Newtonsoft.Json.JsonConvert.DeserializeObject<GameState>(decompressedJson, _jsonSerializerSettings);
                     // Runs after deserialization so the state can rebuild anything that is not
                     // stored in the JSON.
                     GameState.OnAfterDeserialize();
@@ -103,11 +103,11 @@ namespace Milelix.Rpg
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(GameState, _jsonSerializerSettings);
             Debug.Log("save -> " + json);
             
-            var compressString = StringCompressor.CompressString(json);
-            Debug.Log($"saveSize -> {compressString.Length}");
+            var compressedJson = StringCompressor.CompressString(json);
+            Debug.Log($"saveSize -> {compressedJson.Length}");
             
             var saveStreamWriter = new System.IO.StreamWriter(SaveFilePath);
-            saveStreamWriter.Write(compressString);
+            saveStreamWriter.Write(compressedJson);
             saveStreamWriter.Close();
         }
 

@@ -19,11 +19,11 @@ namespace Milelix.Rpg
         private float _distance;
 
         private float _updateInterval = 1.0f;
-        private float _nextUdateTime;
+        private float _nextUpdateTime;
 
         private List<Vector3> _calculatedPath = new List<Vector3>();
         private static readonly NavMeshPath emptyNavMeshPath = new NavMeshPath();
-        private NavMeshPath nmPath = new NavMeshPath();
+        private NavMeshPath _navMeshPath = new NavMeshPath();
 
         private const float _simplePosDistance = 30.0f;
 
@@ -34,14 +34,14 @@ namespace Milelix.Rpg
         {
             _updateInterval = updateInterval;
             // -1 is below any Time.time, so the first change always rebuilds the path.
-            _nextUdateTime = -1;
+            _nextUpdateTime = -1;
         }
 
         public void Reset()
         {
             _climbingData = null;
             // Forces a rebuild on the next position or target change.
-            _nextUdateTime = -1;
+            _nextUpdateTime = -1;
             _calculatedPath.Clear();
         }
 
@@ -97,7 +97,7 @@ namespace Milelix.Rpg
             }
 
             // Asking for a point always rebuilds the path at once, ignoring the interval.
-            _nextUdateTime = -1;
+            _nextUpdateTime = -1;
             OnSomeChange();
             Debug.DrawRay(pos, Vector3.up, Color.green, _updateInterval);
             return pos;
@@ -113,7 +113,7 @@ namespace Milelix.Rpg
             NavMeshHit hit;
             // True if walkable ground (area mask 1) lies within 1 unit of a spot 3 units behind
             // the current heading.
-            return NavMesh.SamplePosition(_agentPos - GetDirection() * 3, out hit, 1, 1);
+            return NavMesh.SamplePosition(_agentPos - GetDirection() * 3, out hit, 1, _areaMask);
         }
 
         public static Vector3 RandomPoint(Vector3 center, float radius)
@@ -122,7 +122,7 @@ namespace Milelix.Rpg
             // within radius of that point, the unsnapped point is returned.
             center += Quaternion.AngleAxis(Random.Range(0, 359), Vector3.up) * Vector3.forward * radius;
             NavMeshHit hit;
-            if (NavMesh.SamplePosition(center, out hit, radius, 1))
+            if (NavMesh.SamplePosition(center, out hit, radius, _areaMask))
             {
                 return hit.position;
             }
@@ -132,9 +132,9 @@ namespace Milelix.Rpg
 
         void OnSomeChange()
         {
-            if (Time.time > _nextUdateTime)
+            if (Time.time > _nextUpdateTime)
             {
-                _nextUdateTime = Time.time + _updateInterval;
+                _nextUpdateTime = Time.time + _updateInterval;
                 RecalcPath();
             }
 
@@ -173,8 +173,8 @@ namespace Milelix.Rpg
                 // Only horizontal distance counts, so a point above or below the agent is still
                 // dropped once it is reached.
                 delta.y = 0;
-                var magnituda = delta.magnitude;
-                if (magnituda < 0.1f)
+                var magnitude = delta.magnitude;
+                if (magnitude < 0.1f)
                 {
                     _calculatedPath.RemoveAt(0);
                     RecalcDir();
@@ -242,9 +242,9 @@ namespace Milelix.Rpg
             // snapped target, raw target. If the navmesh has no route, the corners are left out.
             _calculatedPath.Add(_agentPos);
             _calculatedPath.Add(closestAgentPoint);
-            if (NavMesh.CalculatePath(closestAgentPoint, closestTargetPoint, _areaMask, nmPath))
+            if (NavMesh.CalculatePath(closestAgentPoint, closestTargetPoint, _areaMask, _navMeshPath))
             {
-                foreach (Vector3 p in nmPath.corners)
+                foreach (Vector3 p in _navMeshPath.corners)
                 {
                     _calculatedPath.Add(p);
                 }
@@ -272,15 +272,15 @@ namespace Milelix.Rpg
                 return;
             }
 
-            if (!NavMesh.CalculatePath(climbing.EndPosition, closestTargetPoint, _areaMask, nmPath))
+            if (!NavMesh.CalculatePath(climbing.EndPosition, closestTargetPoint, _areaMask, _navMeshPath))
                 return;
-            // This call runs last, so nmPath holds the leg from the agent to the climb start. The
-            // climb is kept only if both legs exist.
-            if (!NavMesh.CalculatePath(closestAgentPoint, climbing.StartPosition, _areaMask, nmPath))
+            // This call runs last, so _navMeshPath holds the leg from the agent to the climb start.
+            // The climb is kept only if both legs exist.
+            if (!NavMesh.CalculatePath(closestAgentPoint, climbing.StartPosition, _areaMask, _navMeshPath))
                 return;
 
             _climbingData = climbing;
-            _calculatedPath.AddRange(nmPath.corners);
+            _calculatedPath.AddRange(_navMeshPath.corners);
         }
     }
 }

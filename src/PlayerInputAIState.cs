@@ -121,13 +121,13 @@ namespace Milelix.Rpg
         private void CheckEnemies(UnitController unitController, float deltaTime)
         {
             // Enemies count within 30 units in Range state and within 5 otherwise.
-            var maxdist = unitController.UnitState.FightingState == UnitFightingStates.Range ? 30 : 5;
+            var maxDist = unitController.UnitState.FightingState == UnitFightingStates.Range ? 30 : 5;
 
             // The list is rebuilt from scratch every frame, and every entry gets the value 0.
             unitController.UnitState.UnitAIData.AttackList.Clear();
             foreach (var visibleUnit in unitController.VisibleUnits)
             {
-                if (Vector3.Distance(visibleUnit.Position, unitController.UnitState.Position) > maxdist)
+                if (Vector3.Distance(visibleUnit.Position, unitController.UnitState.Position) > maxDist)
                     continue;
                 
                 if (!AIHelper.CheckNeedAttack(unitController.UnitState, visibleUnit))

@@ -47,17 +47,17 @@ namespace Milelix.Rpg
             var center = (min + max) / 2f;
             // Half-extent of the box; e.g. positions from x 0 to 40 give center 20 and half-extent
             // 20, which is raised to 50.
-            var size = max - center;
-            if (size.x < 50f)
-                size.x = 50f;
-            if (size.y < 50f)
-                size.y = 50f;
-            if (size.z < 50f)
-                size.z = 50f;
+            var halfExtent = max - center;
+            if (halfExtent.x < 50f)
+                halfExtent.x = 50f;
+            if (halfExtent.y < 50f)
+                halfExtent.y = 50f;
+            if (halfExtent.z < 50f)
+                halfExtent.z = 50f;
             
-            // Full size is twice the half-extent plus 20, so the example above gives a width of
+            // Full halfExtent is twice the half-extent plus 20, so the example above gives a width of
             // 120.
-            RegionArea = new Bounds(center, size * 2f + Vector3.one * 20f);
+            RegionArea = new Bounds(center, halfExtent * 2f + Vector3.one * 20f);
         }
     }
 }

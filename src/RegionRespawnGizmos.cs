@@ -25,20 +25,20 @@ namespace Milelix.Rpg
             foreach (var spawn in _regionRespawn.SpawnData.AllSpawns)
             {
                 var config = spawn.Config;
-                foreach (var mesh in config.View.GetComponentsInChildren<MeshFilter>())
+                foreach (var meshFilter in config.View.GetComponentsInChildren<MeshFilter>())
                 {
-                    var sharedMesh = mesh.sharedMesh;
-                    var trans = mesh.transform;
+                    var sharedMesh = meshFilter.sharedMesh;
+                    var trans = meshFilter.transform;
                     var rotation = Quaternion.Euler(spawn.Angles);
                     // Child offsets are rotated by the spawn angles and then moved to the spawn
                     // position.
                     Gizmos.DrawMesh(sharedMesh, spawn.Position + rotation*trans.position, rotation*trans.rotation);
                 }
                 // Skinned meshes are drawn from their shared mesh, so they appear unposed.
-                foreach (var mesh in config.View.GetComponentsInChildren<SkinnedMeshRenderer>())
+                foreach (var skinnedRenderer in config.View.GetComponentsInChildren<SkinnedMeshRenderer>())
                 {
-                    var sharedMesh = mesh.sharedMesh;
-                    var trans = mesh.transform;
+                    var sharedMesh = skinnedRenderer.sharedMesh;
+                    var trans = skinnedRenderer.transform;
                     var rotation = Quaternion.Euler(spawn.Angles);
                     Gizmos.DrawMesh(sharedMesh, spawn.Position + rotation*trans.position, rotation*trans.rotation);
                 }

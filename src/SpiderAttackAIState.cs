@@ -21,11 +21,11 @@ namespace Milelix.Rpg
             UnitController.Input.FocusTarget = UnitController.UnitState.UnitAIData.AttackList.First().Key;
             // Uses plain positions, not focus points as the rat does.
             var delta = UnitController.Input.FocusTarget.Position - UnitController.UnitState.Position;
-            var mag = delta.magnitude;
-            var inRange = mag < UnitController.UnitState.GetParameter(DependedParameters.MeleeAttackDist) + UnitController.Input.FocusTarget.VisibleObjectConfig.VisibleRadius;
+            var distance = delta.magnitude;
+            var inRange = distance < UnitController.UnitState.GetParameter(DependedParameters.MeleeAttackDist) + UnitController.Input.FocusTarget.VisibleObjectConfig.VisibleRadius;
             // Between 3 and 10 units the spider stands still. Closer than 3 or farther than 10, it
             // closes in unless already in range.
-            if (mag > 10 || mag < 3)
+            if (distance > 10 || distance < 3)
             {
                 UnitController.Input.MoveForwardAxis = inRange ? 0 : 1;
             }

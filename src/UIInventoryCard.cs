@@ -23,9 +23,9 @@ namespace Milelix.Rpg
 
         public InventoryItemConfig Config { get; private set; }
 
-        public UIInventoryCard Init(InventoryItemConfig ItemConfig)
+        public UIInventoryCard Init(InventoryItemConfig itemConfig)
         {
-            Config = ItemConfig;
+            Config = itemConfig;
             
             Icon.sprite = Config.Icon;
             Name.text = Config.name.Localize();

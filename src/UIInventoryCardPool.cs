@@ -13,16 +13,16 @@ namespace Milelix.Rpg
 
         private Queue<UIInventoryCard> _pool = new Queue<UIInventoryCard>();
 
-        public UIInventoryCard Get(InventoryItemConfig ItemConfig, Transform container)
+        public UIInventoryCard Get(InventoryItemConfig itemConfig, Transform container)
         {
             if (_pool.Count == 0)
             {
                 // New cards skip Reset, relying on the prefab's default state.
-                return Instantiate(Prefab, container).Init(ItemConfig);
+                return Instantiate(Prefab, container).Init(itemConfig);
             }
             
             var cardInstance = _pool.Dequeue();
-            cardInstance.Reset().Init(ItemConfig).transform.SetParent(container);
+            cardInstance.Reset().Init(itemConfig).transform.SetParent(container);
             
             return cardInstance;
         }
