@@ -25,8 +25,7 @@ namespace Milelix.Rpg
         /// </summary>
         public static T GetRandom<T>(this IEnumerable<T> iEnumerable)
         {
-            var list = iEnumerable.ToArray();
-            return list.GetRandom();
+            return iEnumerable.ToArray().GetRandom();
         }
         
         /// <summary>

@@ -17,8 +17,7 @@ namespace Milelix.Rpg
             var t = SimulationConfig.I.TalkAnimation.Evaluate(Timer);
             // Quaternion.Lerp clamps t to 0..1, so curve overshoot does not push the bone past the
             // opened pose.
-            var localRotation = Quaternion.Lerp(ClosedLocalRotation, OpenedLocalRotation, t);
-            Bone.localRotation = localRotation;
+            Bone.localRotation = Quaternion.Lerp(ClosedLocalRotation, OpenedLocalRotation, t);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Milelix.Rpg
 
         public void Spawn(Vector3 position, Vector3 dir)
         {
-            var rotation = Quaternion.AngleAxis((float)UnityEngine.Random.Range(0, 360), dir);
+            var rotation = Quaternion.AngleAxis(UnityEngine.Random.Range(0, 360), dir);
             Transform transform = UnityEngine.Object.Instantiate(Prefab, position, rotation, Logic.WorldRoot);
             UnityEngine.Object.Destroy(transform.gameObject, LifeTime);
         }

@@ -11,8 +11,7 @@ namespace Milelix.Rpg
 
         public static GameState Create()
         {
-            var result = new GameState {Now = DateTime.Now, Town  = TownState.Create()};
-            return result;
+            return new GameState {Now = DateTime.Now, Town  = TownState.Create()};
         }
 
         public void OnBeforeSerialize()

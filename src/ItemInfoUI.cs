@@ -37,7 +37,7 @@ namespace Milelix.Rpg
                 stringBuilder.AppendLine($"-> {"Cost".Localize()}: {stack.ItemConfig.Price}");
             stringBuilder.AppendLine($"-> {"Count".Localize()}: {stack.Count}");
             stringBuilder.AppendLine("-> " + "Weight".Localize() + ": " +
-                                     ((float)stack.ItemConfig.Weight).ToShortNotation());
+                                     stack.ItemConfig.Weight.ToShortNotation());
 
             if (stack.Count  > 1)
             {
@@ -45,7 +45,7 @@ namespace Milelix.Rpg
                 // the single weight.
                 var totalWeight = stack.ItemConfig.Weight * stack.Count; 
                 stringBuilder.AppendLine("-> " + "TotalWeight".Localize() + ": " +
-                                         ((float)totalWeight).ToShortNotation());
+                                         totalWeight.ToShortNotation());
             }
             
             // Can be null when ShowItemInfo is called without a unit; then the damage line is
@@ -56,7 +56,7 @@ namespace Milelix.Rpg
             if (equipmentConfig != null)
             {
                 stringBuilder.AppendLine("-> " + "Reliability".Localize() + ": " +
-                                         ((float)equipmentConfig.Health).ToShortNotation());
+                                         equipmentConfig.Health.ToShortNotation());
 
                 if (unitState != null)
                 {

@@ -36,12 +36,11 @@ namespace Milelix.Rpg
             }
             // The whole vertex array is kept, so the triangle indices stay valid without
             // remapping.
-            var newMesh = new Mesh
+            MeshCollider.sharedMesh = new Mesh
             {
                 vertices = vertices,
                 triangles = newTriangles.ToArray()
             };
-            MeshCollider.sharedMesh = newMesh;
         }
     }
 }

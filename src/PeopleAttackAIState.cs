@@ -55,15 +55,13 @@ namespace Milelix.Rpg
             {
                 if (UnitController.UnitState.FightingState == UnitFightingStates.Idle)
                 {
-                    var action = UnitController.UnitState.GetIdleToRangeActionType();
-                    UnitController.UnitState.InitRandomAction(action, true);
+                    UnitController.UnitState.InitRandomAction(UnitController.UnitState.GetIdleToRangeActionType(), true);
                     return;
                 }
 
                 if (UnitController.UnitState.FightingState == UnitFightingStates.Melee)
                 {
-                    var action = UnitController.UnitState.GetFightingToIdleAction();
-                    UnitController.UnitState.InitRandomAction(action, true);
+                    UnitController.UnitState.InitRandomAction(UnitController.UnitState.GetFightingToIdleAction(), true);
                     return;
                 }
             }
@@ -71,15 +69,13 @@ namespace Milelix.Rpg
             {
                 if (UnitController.UnitState.FightingState == UnitFightingStates.Idle)
                 {
-                    var action = UnitController.UnitState.GetIdleToMeleeActionType();
-                    UnitController.UnitState.InitRandomAction(action, true);
+                    UnitController.UnitState.InitRandomAction(UnitController.UnitState.GetIdleToMeleeActionType(), true);
                     return;
                 }
 
                 if (UnitController.UnitState.FightingState == UnitFightingStates.Range)
                 {
-                    var action = UnitController.UnitState.GetFightingToIdleAction();
-                    UnitController.UnitState.InitRandomAction(action, true);
+                    UnitController.UnitState.InitRandomAction(UnitController.UnitState.GetFightingToIdleAction(), true);
                     return;
                 }
             }

@@ -34,8 +34,7 @@ namespace Milelix.Rpg
             {
                 if (Mesh.sharedMesh.colors[i] != TargetVertexColor) continue;
                 var vertexPos = Mesh.sharedMesh.vertices[i];
-                var position = Transform.TransformPoint(vertexPos);
-                yield return position;
+                yield return Transform.TransformPoint(vertexPos);
             }
         }
         

@@ -15,8 +15,7 @@ namespace Milelix.Rpg
             if (LightingController.I == null)
                 return;
             var t = LightingController.I.CurrentViewSun;
-            var color = Gradient.Evaluate(t);
-            Renderer.material.color = color;
+            Renderer.material.color = Gradient.Evaluate(t);
         }
     }
 }

@@ -93,24 +93,21 @@ namespace Milelix.Rpg
             if (_currentSoundtrackMode == mode)
                 return;
 
-            Debug.Log((object)mode);
+            Debug.Log(mode);
 
             switch (mode)
             {
                 case SoundtrackMode.Menu:
-                    var menuClip = SoundtrackRoster.I.MenuClips.GetRandom();
-                    InitSwitch(menuClip);
+                    InitSwitch(SoundtrackRoster.I.MenuClips.GetRandom());
                     break;
 
                 case SoundtrackMode.Warning:
-                    var warningClip = SoundtrackRoster.I.WarningClips.GetRandom();
-                    InitSwitch(warningClip);
+                    InitSwitch(SoundtrackRoster.I.WarningClips.GetRandom());
                     break;
 
                 case SoundtrackMode.Battle:
                     _battleStartTime = Time.time;
-                    var battleClip = SoundtrackRoster.I.BattleClips.GetRandom();
-                    InitSwitch(battleClip);
+                    InitSwitch(SoundtrackRoster.I.BattleClips.GetRandom());
                     break;
             }
 
@@ -121,8 +118,7 @@ namespace Milelix.Rpg
         {
             _battleStopTime = _battleStartTime;
             _currentSoundtrackMode = SoundtrackMode.Victory;
-            var victoryClip = SoundtrackRoster.I.VictoryClips.GetRandom();
-            InitSwitch(victoryClip);
+            InitSwitch(SoundtrackRoster.I.VictoryClips.GetRandom());
         }
 
         /// <summary>

@@ -38,14 +38,12 @@ namespace Milelix.Rpg
 
         public void ShowItemInfo(InventoryItemStack stack, UnitState unit = null)
         {
-            var data = new DialogData()
+            Show(new DialogData()
             {
                 Prefab = ItemInfoPrefab,
                 Items = new[] { stack },
                 Units = new[] { unit }
-            };
-
-            Show(data);
+            });
         }
 
         private void Show(DialogData data)

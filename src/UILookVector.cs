@@ -13,9 +13,7 @@ namespace Milelix.Rpg
             // that point is behind the camera.
             var point = playerState.GetFocusPoint() + playerState.LookVector * 100f;
 
-            var targetPosition = Camera.main.WorldToScreenPoint(point);
-
-            transform.position = targetPosition;
+            transform.position = Camera.main.WorldToScreenPoint(point);
         }
     }
 }

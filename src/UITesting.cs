@@ -46,9 +46,7 @@ namespace Milelix.Rpg
                 
                 case UITestingStates.Teleport:
 
-                    var teleportLocations = Logic.CurrentWorldGameObject.TeleportPoints;
-                    
-                    foreach (var teleportPoint in teleportLocations)
+                    foreach (var teleportPoint in Logic.CurrentWorldGameObject.TeleportPoints)
                     {
                         AddButton(teleportPoint.name, () =>
                         {

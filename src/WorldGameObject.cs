@@ -25,7 +25,7 @@ namespace Milelix.Rpg
         {
             var spawnedPlayer = GameplaySettings.I.PlayerTown.InitPlayerSpawn.Spawn();
             // The player always gets id 0.
-            spawnedPlayer.Id = 0;
+            spawnedPlayer.Id = WorldState.MainPlayerId;
             Logic.GameState.World.Add(spawnedPlayer);
             
             foreach (var regionRespawn in SpawnConfig.RegionUnitRespawns)
