@@ -55,7 +55,7 @@ namespace Milelix.Rpg
             if (halfExtent.z < 50f)
                 halfExtent.z = 50f;
             
-            // Full halfExtent is twice the half-extent plus 20, so the example above gives a width of
+            // Full size is twice the half-extent plus 20, so the example above gives a width of
             // 120.
             RegionArea = new Bounds(center, halfExtent * 2f + Vector3.one * 20f);
         }
