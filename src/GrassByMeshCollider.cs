@@ -79,21 +79,11 @@ namespace Milelix.Rpg
             else if (x == _currentX && z == _currentZ - 1) MoveBack(x, z);
             else if (x == _currentX + 1 && z == _currentZ) MoveRight(x, z);
             else if (x == _currentX - 1 && z == _currentZ) MoveLeft(x, z);
-            else if (x == _currentX + 1 && z == _currentZ + 1) {
-                MoveRight(x, _currentZ);
-                MoveForward(x, z);
-            }
-            else if (x == _currentX - 1 && z == _currentZ - 1) {
-                MoveLeft(x, _currentZ);
-                MoveBack(x, z);
-            }
-            else if (x == _currentX - 1 && z == _currentZ + 1) {
-                MoveLeft(x, _currentZ);
-                MoveForward(x, z);
-            }
-            else if (x == _currentX + 1 && z == _currentZ - 1) {
-                MoveRight(x, _currentZ);
-                MoveBack(x, z);
+            else if (Mathf.Abs(x - _currentX) == 1 && Mathf.Abs(z - _currentZ) == 1) {
+                if (x > _currentX) MoveRight(x, _currentZ);
+                else MoveLeft(x, _currentZ);
+                if (z > _currentZ) MoveForward(x, z);
+                else MoveBack(x, z);
             }
             else MoveAll(x, z);
             _currentX = x;

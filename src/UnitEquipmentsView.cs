@@ -29,17 +29,11 @@ namespace Milelix.Rpg
         [ContextMenu("RemoveAll")]
         private void RemoveAll()
         {
-            if (Bow != null) DestroyImmediate(Bow.gameObject);
-            if (Crossbow != null) DestroyImmediate(Crossbow.gameObject);
-            if (Helmet != null) DestroyImmediate(Helmet.gameObject);
-            if (Shield != null) DestroyImmediate(Shield.gameObject);
-            if (BowSheath != null) DestroyImmediate(BowSheath.gameObject);
-            if (CrossbowSheath != null) DestroyImmediate(CrossbowSheath.gameObject);
-            if (OneHand != null) DestroyImmediate(OneHand.gameObject);
-            if (ShieldSheath != null) DestroyImmediate(ShieldSheath.gameObject);
-            if (TwoHand != null) DestroyImmediate(TwoHand.gameObject);
-            if (OneHandSheath != null) DestroyImmediate(OneHandSheath.gameObject);
-            if (TwoHandSheath != null) DestroyImmediate(TwoHandSheath.gameObject);
+            foreach (var mount in new[] { Bow, Crossbow, Helmet, Shield, BowSheath, CrossbowSheath, OneHand,
+                         ShieldSheath, TwoHand, OneHandSheath, TwoHandSheath })
+            {
+                if (mount != null) DestroyImmediate(mount.gameObject);
+            }
         }
         
         /// <summary>
